@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class InfoButtonSetup : MonoBehaviour
+{
+    private void Awake()
+    {
+        // One-shot sprite setup; the component then removes itself.
+        UiSpriteUtil.SetupButtonS(transform, DialogSpriteProvider.GetInfoBtn(), 0);
+
+        Destroy(this);
+    }
+}

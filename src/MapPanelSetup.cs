@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class MapPanelSetup : MonoBehaviour
+{
+    private void Awake()
+    {
+        // One-shot sprite setup; the component then removes itself.
+        UiSpriteUtil.SetupButtonS(transform.Find("CloseButton"), DialogSpriteProvider.GetCloseBtn(), 0);
+
+        Destroy(this);
+    }
+}
