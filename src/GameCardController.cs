@@ -74,7 +74,7 @@ public class GameCardController : MonoBehaviour
   }
 
   ///<summary>受け入れ側を登録</summary>
-  public void SetHolder(CardHolderController theHolder, int theOrder)
+  public void SetHolder(CardHolderController theHolder, int theOrder = -1)
   {
     itsHolder = theHolder;
     itsOrder = theOrder;
@@ -96,7 +96,7 @@ public class GameCardController : MonoBehaviour
     if (itsHolder) { itsHolder.CardMouseExit(itsOrder); }
   }
 
-  public (int, int, bool) RefCardType()
+  public (int Suite, int Number, bool Open) RefCardType()
   {
     return (itsSuit, itsNumber, itsFlipState);
   }

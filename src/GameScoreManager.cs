@@ -193,6 +193,8 @@ public class GameScoreManager : MonoBehaviour
     CleanUp(); //スコアセーブ
   }
 
+  private void OnApplicationQuit() { OnQuit(); }
+
   ///<summary>指定番号の次に未解決の番号を取得</summary>
   ///<remarks>
   ///<para>[0,MAX_GAMENUMBER-1]</para>
@@ -483,7 +485,7 @@ public class GameScoreManager : MonoBehaviour
       itsSaveAvailFlag = false;
     }
     if (itsBackupPath == "") {
-      string bp1 = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+      string bp1 = Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify);
       // On macOS the Personal folder is the home folder, so Documents is used when it exists.
       if (Application.platform == RuntimePlatform.OSXPlayer || Application.platform == RuntimePlatform.OSXEditor) {
         string bp2 = Path.Combine(bp1, "Documents");
