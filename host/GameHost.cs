@@ -318,8 +318,10 @@ sliders: RedSlider GreenSlider BlueSlider VolumeSlider.   board: (XX) face down,
     {
         error = null;
         string kind = typeof(T).Name;
-        if (!Named.TryGetValue(name, out var list) && !Named.TryGetValue(name + kind, out list)) { error = "no " + kind.ToLowerInvariant() + " named " + name; return null; }
-        var shown = list.FirstOrDefault(g => g && g.activeInHierarchy && g.GetComponent<T>());
+        var list = new[] { name, name + kind }.SelectMany(n => Named.TryGetValue(n, out var found) ? found : new List<GameObject>())
+                                              .Where(g => g && g.GetComponent<T>()).ToList();
+        if (list.Count == 0) { error = "no " + kind.ToLowerInvariant() + " named " + name; return null; }
+        var shown = list.FirstOrDefault(g => g.activeInHierarchy);
         if (!shown) error = name + " is not shown";
         return shown ? shown.GetComponent<T>() : null;
     }

@@ -112,6 +112,8 @@ public class BackColorManager : MonoBehaviour
 
             yield return null;
         }
+        itsCurrentColor = itsTargetColor;
+        itsRenderer.color = itsCurrentColor;
         // Sent once more after the loop so listeners always see the finished color, even if no
         // period passed.
         itsMasterObject.BroadcastMessage("BackColorChanged", itsMessageOption);

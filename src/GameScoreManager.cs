@@ -72,7 +72,7 @@ public class GameScoreManager : MonoBehaviour
   ///<summary>プログラム終了準備</summary>
   public void CleanUp()
   {
-    if (itsScorePhase == enumScorePhase.MOVE) { GameAbort(); }
+    GameEnd();
     SaveScoreTable();
   }
 

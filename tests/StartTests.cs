@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 public class StartTests : HostTest
@@ -12,5 +13,28 @@ public class StartTests : HostTest
         Assert.Equal("STANDBY", Host.Phase);
         Assert.Equal("5C AD 10S QS 10H JH QC", Cards("Field0"));
         Assert.Equal("4D 2H 3S 5D 7C 8D", Cards("Field7"));
+    }
+}
+
+public class DealTests : HostTest
+{
+    [Fact]
+    public void NumberedDealGivesTheSameOrderOfAllFiftyTwoCards()
+    {
+        Host.Start();
+        CardSetManager cards = Host.CardSet;
+
+        string Deal(int number)
+        {
+            cards.ShuffleCard(number);
+            var order = new System.Collections.Generic.List<string>();
+            for (GameObject card; (card = cards.GetNextCard(true)) != null;) order.Add(card.name);
+            return string.Join(" ", order);
+        }
+
+        string first = Deal(777);
+        Assert.Equal(52, new System.Collections.Generic.HashSet<string>(first.Split(' ')).Count);
+        Assert.Equal(first, Deal(777));
+        Assert.NotEqual(first, Deal(778));
     }
 }
