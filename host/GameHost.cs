@@ -14,7 +14,7 @@ public partial class GameHost
 @"click <target> [dx dy] [right] | rclick <target> | dclick <target>   mouse press on a target
 hover <target> [dx dy]          pointer onto a target (offset in its local units)
 wheel up|down | key enter|escape|<key> | hold <key>... <seconds>   (map: hold m s 5.5)
-press <button> | choose <dropdown> <option> | type <text> | drag <slider> <value>
+press <button> | open <dropdown> | choose <dropdown> <option> | type <text> | drag <slider> <value>
 wait <seconds> | show | commands | quit
 targets: cards AS 10H QC (suits S H C D) or GameCard_S_NN; holders Goal0..3 Free0.. Field0.. Stock
   Waste Goal Pyramid1..28 Base0..5 (a covered holder means its top card); cell N (map);
@@ -212,6 +212,7 @@ sliders: RedSlider GreenSlider BlueSlider VolumeSlider.   board: (XX) face down,
                 b.onClick.Invoke();
                 return null;
             }
+            case "open": return a.Length < 1 ? "open <dropdown>" : Choose(a[0], null);
             case "choose": return a.Length < 2 ? "choose <dropdown> <option>" : Choose(a[0], a[1]);
             case "type":
             {
@@ -334,6 +335,7 @@ sliders: RedSlider GreenSlider BlueSlider VolumeSlider.   board: (XX) face down,
         var dd = FindUi<Dropdown>(name, out string e);
         if (dd == null) return e;
         if (!dd.interactable) return name + " is not enabled";
+        if (option == null) { dd.Show(); return null; }
         int i = dd.options.FindIndex(o => o.text == option);
         if (i < 0 && !int.TryParse(option, out i)) return "no option " + option;
         if (i < 0 || i >= dd.options.Count) return name + " has options 0.." + (dd.options.Count - 1);

@@ -38,6 +38,14 @@ public abstract class HostTest : IDisposable
     /// <summary>The holder's cards bottom to top as the board shows them, e.g. "5C (AD) 10S*".</summary>
     protected string Cards(string holder) => Line(Host.View(), holder);
 
+    /// <summary>Deals a number through the number input, as the player does.</summary>
+    protected string Deal(int number) => Run("press Number", "type " + number, "key enter");
+
+    /// <summary>Every holder line of the board, as the player sees it.</summary>
+    protected string Board() => string.Join("\n", Host.View().Split('\n').Where(l => l.StartsWith("  ")));
+
+    protected static string ConsoleLine(string view) => view.Split('\n').First(l => l.StartsWith("console:"));
+
     protected static string Line(string view, string holder)
     {
         string line = view.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith(holder + ":") || l.StartsWith(holder + "("));

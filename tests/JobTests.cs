@@ -12,8 +12,6 @@ public abstract class JobTest : HostTest
     protected static readonly string[] GolfDeal3 = ("AH Stock 4H 5S 6S Stock Stock 9S 10H JH 10C Stock 2H 3C Stock 5D Stock 5H Stock 9C 8C "
         + "7D 6H 7C Stock JC QD KS Stock 5C Stock 2D AS 2C 3D Stock Stock 8D 7S Stock 9H 10S JS QC KD Stock 6C Stock Stock QS KH").Split(' ');
 
-    protected string Deal(int number) => Run("press Number", "type " + number, "key enter");
-
     /// <summary>Deals Golf deal 3 and plays the first given number of its clearing moves.</summary>
     protected void PlayGolfDeal3(int moves)
     {
@@ -21,11 +19,6 @@ public abstract class JobTest : HostTest
         Deal(3);
         foreach (string target in GolfDeal3.Take(moves)) Run("rclick " + target);
     }
-
-    /// <summary>Every holder line of the board, as the player sees it.</summary>
-    protected string Board() => string.Join("\n", Host.View().Split('\n').Where(l => l.StartsWith("  ")));
-
-    protected static string ConsoleLine(string view) => view.Split('\n').First(l => l.StartsWith("console:"));
 
     /// <summary>The console buttons shown enabled.</summary>
     protected static string Enabled(string view) => ConsoleLine(view).Split(" | ").First(p => p.StartsWith("enabled: ")).Substring(9);
@@ -426,11 +419,8 @@ public class ConsoleHelpTests : JobTest
         Host.Start();
         Assert.Contains("console help shown", Run("hover ConsoleHelpProbe"));
 
-        var list = Host.Find("GameTypeDropdown").GetComponent<Dropdown>();
-        list.Show();              // the player opens the list and keeps it open
-        Assert.DoesNotContain("console help shown", Run("wait 1"));
-        list.Hide();
-        Assert.Contains("console help shown", Run("wait 1"));
+        Assert.DoesNotContain("console help shown", Run("open type"));
+        Assert.Contains("console help shown", Run("choose type 0"));
 
         Assert.DoesNotContain("console help shown", Run("hover nothing"));
     }

@@ -8,17 +8,12 @@ public abstract class PlayTest : HostTest
     {
         Host.Start();
         if (type != 0) Run("choose type " + type);
-        Run("press Number", "type " + number, "key enter");
+        Deal(number);
     }
-
-    /// <summary>Every holder line of the board.</summary>
-    protected string Board() => string.Join("\n", Host.View().Split('\n').Where(l => l.StartsWith("  ")));
 
     protected int Count(string holder) => Host.Holder(holder).RefCardCount();
 
     protected static int Down(string cards) => cards.Count(c => c == '(');
-
-    protected static string Console(string print) => print.Split('\n').First(l => l.StartsWith("console:"));
 
     /// <summary>The commands end in Boo and no card has changed place or side.</summary>
     protected void AssertRefused(params string[] commands)
@@ -202,7 +197,7 @@ public class RuleTests : PlayTest
         Assert.Equal("(7H) (3S) (2C) QS", Cards("Field5"));
         Assert.Equal("AC", Cards("Goal2"));
         Assert.Equal("(QH) (9H) (JS) (AD) 4S", Cards("Field4"));
-        Assert.DoesNotContain("Forward", Console(print));
+        Assert.DoesNotContain("Forward", ConsoleLine(print));
     }
 
     // ---- Yukon (3) ----
