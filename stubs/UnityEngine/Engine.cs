@@ -49,17 +49,11 @@ namespace UnityEngine
         }
 
         private static bool Down(string id) => itsHeld.Contains(id) && !itsHeldBefore.Contains(id);
-        private static bool Up(string id) => !itsHeld.Contains(id) && itsHeldBefore.Contains(id);
 
         public static bool GetMouseButton(int button) => itsHeld.Contains("mouse " + button);
         public static bool GetMouseButtonDown(int button) => Down("mouse " + button);
-        public static bool GetMouseButtonUp(int button) => Up("mouse " + button);
         public static bool GetKey(string name) => itsHeld.Contains("key " + name);
-        public static bool GetKeyDown(string name) => Down("key " + name);
-        public static bool GetKeyUp(string name) => Up("key " + name);
-        public static bool GetButton(string name) => itsHeld.Contains("button " + name);
         public static bool GetButtonDown(string name) => Down("button " + name);
-        public static bool GetButtonUp(string name) => Up("button " + name);
 
         internal static void EndFrame()
         {
@@ -186,8 +180,6 @@ namespace UnityEngine
                 Array.Copy(colors, j * blockWidth, itsPixels, (y + j) * width + x, blockWidth);
         }
 
-        public Color32 GetPixel32(int x, int y) => itsPixels[y * width + x];
-
         public void Apply() { }
     }
 
@@ -195,9 +187,6 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
-        public Vector4 border { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, uint extrude = 0,
                                     SpriteMeshType meshType = SpriteMeshType.Tight, Vector4 border = default)
@@ -205,7 +194,7 @@ namespace UnityEngine
             if (texture == null) throw new ArgumentException("Sprite.Create: texture is null");
             if (rect.x < 0 || rect.y < 0 || rect.xMax > texture.width || rect.yMax > texture.height)
                 throw new ArgumentException($"Could not create sprite ({rect}) from a {texture.width}x{texture.height} texture");
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, border = border, name = texture.name };
+            return new Sprite { texture = texture, rect = rect, name = texture.name };
         }
     }
 

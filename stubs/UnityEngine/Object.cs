@@ -49,17 +49,6 @@ namespace UnityEngine
             }
             throw new ArgumentException("Only game objects and components can be instantiated here.");
         }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (GameObject go in EngineHost.SceneObjects())
-            {
-                if (!go.activeInHierarchy) continue;
-                foreach (Component c in go.components)
-                    if (c is T t && !c.isDestroyed) return t;
-            }
-            return null;
-        }
     }
 
     public class GameObject : Object
@@ -87,8 +76,6 @@ namespace UnityEngine
 
         public bool activeSelf => itsActive;
         public bool activeInHierarchy => itsActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-
-        public bool CompareTag(string theTag) => tag == theTag;
 
         public void SetActive(bool value)
         {
@@ -135,23 +122,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default;
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            foreach (GameObject go in EngineHost.Hierarchy(this))
-            {
-                if (!includeInactive && !go.activeInHierarchy) continue;
-                list.AddRange(go.GetComponents<T>());
-            }
-            return list.ToArray();
-        }
-
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
@@ -191,8 +161,6 @@ namespace UnityEngine
                 if (go.tag == tag && go.activeInHierarchy) return go;
             return null;
         }
-
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
     }
 
     public class Component : Object
@@ -206,22 +174,14 @@ namespace UnityEngine
         public string tag { get => itsGameObject.tag; set => itsGameObject.tag = value; }
         public override string name { get => itsGameObject.name; set => itsGameObject.name = value; }
 
-        public bool CompareTag(string theTag) => itsGameObject.tag == theTag;
         public T GetComponent<T>() => itsGameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => itsGameObject.GetComponent(type);
-        public T[] GetComponents<T>() => itsGameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => itsGameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => itsGameObject.GetComponentsInChildren<T>(includeInactive);
-        public void SendMessage(string methodName, SendMessageOptions options) => itsGameObject.SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => itsGameObject.SendMessage(methodName, value, options);
         public void BroadcastMessage(string methodName, SendMessageOptions options) => itsGameObject.BroadcastMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => itsGameObject.BroadcastMessage(methodName, value, options);
     }
 
     /// <summary>
     /// Position and scale only (the game never rotates); the scale is meant to be uniform.
     /// </summary>
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] private Transform itsParent;
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
@@ -234,10 +194,6 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
 
-        public Transform root => itsParent == null ? this : itsParent.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public Vector3 lossyScale => itsParent == null ? localScale : Vector3.Scale(itsParent.lossyScale, localScale);
 
@@ -256,9 +212,6 @@ namespace UnityEngine
         }
 
         public void Translate(Vector3 translation) => position = position + translation;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-
-        public void SetParent(Transform newParent) => SetParent(newParent, true);
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
@@ -331,7 +284,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) => EngineHost.StopCoroutines(this, c => c.methodName == methodName);
         public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(this, c => c == routine);
         public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutines(this, c => c.routine == routine);
-        public void StopAllCoroutines() => EngineHost.StopCoroutines(this, c => true);
     }
 
     public class YieldInstruction { }
@@ -357,14 +309,6 @@ namespace UnityEngine
 
         public WaitWhile(Func<bool> predicate) { itsPredicate = predicate; }
         public override bool keepWaiting => itsPredicate();
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> itsPredicate;
-
-        public WaitUntil(Func<bool> predicate) { itsPredicate = predicate; }
-        public override bool keepWaiting => !itsPredicate();
     }
 
     /// <summary>

@@ -14,7 +14,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction> itsListeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => itsListeners.Add(call);
-        public void RemoveListener(UnityAction call) => itsListeners.Remove(call);
         public void RemoveAllListeners() => itsListeners.Clear();
 
         public void Invoke()
@@ -28,7 +27,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction<T0>> itsListeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => itsListeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => itsListeners.Remove(call);
         public void RemoveAllListeners() => itsListeners.Clear();
 
         public void Invoke(T0 arg0)
@@ -174,8 +172,6 @@ namespace UnityEngine.UI
             set => Set(value, true);
         }
 
-        public bool IsExpanded => itsList != null;
-
         public void SetValueWithoutNotify(int input) => Set(input, false);
 
         private void Set(int input, bool sendCallback)
@@ -186,8 +182,6 @@ namespace UnityEngine.UI
             itsValue = v;
             if (sendCallback) onValueChanged.Invoke(v);
         }
-
-        public void RefreshShownValue() => RefreshShownValue(itsValue);
 
         private void RefreshShownValue(int v)
         {
@@ -200,13 +194,13 @@ namespace UnityEngine.UI
         {
             options.Clear();
             itsValue = 0;
-            RefreshShownValue();
+            RefreshShownValue(0);
         }
 
         public void AddOptions(List<OptionData> list)
         {
             options.AddRange(list);
-            RefreshShownValue();
+            RefreshShownValue(itsValue);
         }
 
         public void AddOptions(List<string> list) => AddOptions(list.ConvertAll(s => new OptionData(s)));
