@@ -30,6 +30,7 @@ sliders: RedSlider GreenSlider BlueSlider VolumeSlider.   board: (XX) face down,
 
     Vector3 pointer;          // screen pixels
     int errorsShown;
+    Dropdown openList;        // the dropdown whose list "open" left open
 
     /// <summary>Builds a fresh scene and runs it until the first deal has settled; returns the first print.</summary>
     public string Start()
@@ -137,6 +138,12 @@ sliders: RedSlider GreenSlider BlueSlider VolumeSlider.   board: (XX) face down,
         string err;
         try { err = Do(a[0].ToLowerInvariant(), a.Skip(1).ToArray()); }
         catch (FormatException) { err = "bad number in: " + command; }
+        catch (Exception e)
+        {
+            string thrower = (e.StackTrace ?? "").Trim().Split('(')[0].Replace("at ", "");   // "Class.Method"
+            EngineHost.Errors.Add($"{thrower}: {e}");
+            err = null;
+        }
         if (err == "") return "";
         if (err != null) return err + "\n";
         return Settle();
@@ -162,6 +169,7 @@ sliders: RedSlider GreenSlider BlueSlider VolumeSlider.   board: (XX) face down,
             case "click": case "rclick": case "dclick": case "hover":
             {
                 if (a.Length < 1) return cmd + " <target>";
+                if (cmd != "hover" && CloseList()) return null;
                 bool right = cmd == "rclick" || a.Any(s => s.Equals("right", StringComparison.OrdinalIgnoreCase));
                 var args = a.Where(s => !s.Equals("right", StringComparison.OrdinalIgnoreCase)).ToArray();
                 string e = PointAt(args, out Vector3 world);
@@ -184,6 +192,7 @@ sliders: RedSlider GreenSlider BlueSlider VolumeSlider.   board: (XX) face down,
                 string k = a[0].ToLowerInvariant();
                 string button = k == "enter" || k == "return" ? "Submit" : k == "escape" || k == "esc" ? "Cancel" : null;
                 string key = k == "enter" ? "return" : k == "esc" ? "escape" : k;
+                if (button == "Cancel" && CloseList()) return null;
                 if (button != null) Input.SetButton(button, true);
                 Input.SetKey(key, true);
                 Frames(1);
@@ -335,7 +344,7 @@ sliders: RedSlider GreenSlider BlueSlider VolumeSlider.   board: (XX) face down,
         var dd = FindUi<Dropdown>(name, out string e);
         if (dd == null) return e;
         if (!dd.interactable) return name + " is not enabled";
-        if (option == null) { dd.Show(); return null; }
+        if (option == null) { dd.Show(); openList = dd; return null; }
         int i = dd.options.FindIndex(o => o.text == option);
         if (i < 0 && !int.TryParse(option, out i)) return "no option " + option;
         if (i < 0 || i >= dd.options.Count) return name + " has options 0.." + (dd.options.Count - 1);
@@ -348,6 +357,15 @@ sliders: RedSlider GreenSlider BlueSlider VolumeSlider.   board: (XX) face down,
         dd.Hide();
         Frames(2);
         return null;
+    }
+
+    /// <summary>A click or Cancel while a dropdown's list is open only closes the list, as in Unity.</summary>
+    bool CloseList()
+    {
+        if (!openList || !openList.transform.Find("Dropdown List")) return false;
+        openList.Hide();
+        Frames(2);
+        return true;
     }
 
     string Drag(string name, float target)

@@ -129,7 +129,6 @@ public partial class GameHost
         var cam = Obj("Main Camera", null, 0, 0.6f, -10);
         cam.tag = "MainCamera";
         var camera = cam.AddComponent<Camera>();
-        camera.orthographic = true;
         camera.orthographicSize = 3.4f;               // view y -2.8 .. 4.0 (cards wait above it), x -5.44 .. 5.44
 
         // Sprite providers first: other objects read their static arrays in Awake.

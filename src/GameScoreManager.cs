@@ -193,6 +193,7 @@ public class GameScoreManager : MonoBehaviour
     CleanUp(); //スコアセーブ
   }
 
+  ///<summary>ウィンドウを閉じたときにスコアをセーブ</summary>
   private void OnApplicationQuit() { OnQuit(); }
 
   ///<summary>指定番号の次に未解決の番号を取得</summary>

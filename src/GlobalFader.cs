@@ -16,10 +16,8 @@ public class GlobalFader : MonoBehaviour
     private static float itsStartDelay;
     private static Action itsStartAction;
     private static bool isFadeIn;
-    private static GlobalFader itsInstance;
 
     private Image itsImage;
-    private bool isStarted;
 
     //-------------------------------------------
 
@@ -28,17 +26,10 @@ public class GlobalFader : MonoBehaviour
         itsStartDelay = theDelay;
         itsStartAction = theAction;
         isFadeIn = theFlag;
-
-        // Registered after the scene has started: counts from now.
-        if (itsInstance && itsInstance.isStarted)
-        {
-            itsInstance.StartCoroutine(itsInstance.StartSequence());
-        }
     }
 
     private void Awake()
     {
-        itsInstance = this;
         itsImage = GetComponent<Image>();
         // The overlay is black before the first frame, only if the scene is to fade in.
         itsImage.color = new Color(0f, 0f, 0f, isFadeIn ? 1f : 0f);
@@ -47,13 +38,7 @@ public class GlobalFader : MonoBehaviour
 
     private void Start()
     {
-        isStarted = true;
         StartCoroutine(StartSequence());
-    }
-
-    private void OnDestroy()
-    {
-        if (itsInstance == this) itsInstance = null;
     }
 
     private IEnumerator StartSequence()

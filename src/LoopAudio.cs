@@ -24,7 +24,6 @@ public class LoopAudio : MonoBehaviour
         if (!itsAudio.isPlaying)
         {
             itsAudio.volume = 0f;
-            itsAudio.loop = true;
             itsAudio.Play();
         }
         itsFadeSequence = StartCoroutine(FadeSequence(itsBaseVolume, theFadeTime, false));

@@ -10,13 +10,6 @@ public class MouseCursorManager : MonoBehaviour
 
     public void SetCursor(int theType)
     {
-        Texture2D theTexture = null;
-
-        // A type without an image falls back to the system pointer.
-        if ((itsCursorTextures != null) && (0 <= theType) && (theType < itsCursorTextures.Length))
-        {
-            theTexture = itsCursorTextures[theType];
-        }
-        Cursor.SetCursor(theTexture, Vector2.zero, CursorMode.Auto);
+        Cursor.SetCursor(itsCursorTextures[theType], Vector2.zero, CursorMode.Auto);
     }
 }

@@ -10,7 +10,6 @@ public class TextProxy : MonoBehaviour
 
     public string text
     {
-        get { return RefText().text; }
         set { RefText().text = value; }
     }
 

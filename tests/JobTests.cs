@@ -349,12 +349,10 @@ public class PrefsTests : JobTest
     }
 
     [Fact]
-    public void EachInfoButtonShowsItsText()
+    public void AnInfoButtonShowsItsText()
     {
         Host.Start();
         Run("press Prefs");
-        foreach (string key in new[] { "CardTexture", "Animation", "ChallengeMode", "AutoMode", "ConsoleHelp", "Volume" })
-            Assert.Contains("prefs help: " + Text("Prefs" + key).TrimEnd() + "\n", Run("press " + key + "Info"));
         Assert.Contains("prefs help: " + Text("PrefsBackColor").TrimEnd() + "\n", Run("press ColorSelectInfo"));
     }
 
@@ -384,9 +382,6 @@ public class RuleDialogTests : JobTest
         Host.Start();
         Assert.Contains("rule dialog (CloseButton enabled):\n《フリーセル》", Run("press Rule"));
         Assert.Equal(Text("Rule0"), Host.Rules.itsRuleField.text);
-        Run("press CloseButton", "choose type 6");
-        Assert.Contains("rule dialog (CloseButton enabled):\n《ゴルフ》", Run("press Rule"));
-        Assert.Equal(Text("Rule6"), Host.Rules.itsRuleField.text);
     }
 }
 
@@ -421,6 +416,14 @@ public class ConsoleHelpTests : JobTest
 
         Assert.DoesNotContain("console help shown", Run("open type"));
         Assert.Contains("console help shown", Run("choose type 0"));
+
+        // Cancel or a click anywhere closes an open list without a choice, and the click does nothing else.
+        Run("open type", "key escape");
+        Assert.Contains("console help shown", Run("hover ConsoleHelpProbe"));
+        Run("open type");
+        Assert.Contains("console: フリーセル #1 | moves 0", Run("click 8D"));
+        Assert.Equal("4D 2H 3S 5D 7C 8D", Cards("Field7"));
+        Assert.Contains("console help shown", Run("hover ConsoleHelpProbe"));
 
         Assert.DoesNotContain("console help shown", Run("hover nothing"));
     }

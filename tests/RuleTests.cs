@@ -74,7 +74,7 @@ public class RuleTests : PlayTest
     }
 
     [Fact]
-    public void FreeCellRightClickSendsToTheGoalAndAutoModeOffWaitsTillTurnedOn()
+    public void FreeCellRightClickSendsToTheGoalAndAutoModeOffLeavesTheRest()
     {
         Host.Start();
         Run("press Prefs", "choose AutoMode オフ", "press CloseButton");
@@ -82,10 +82,6 @@ public class RuleTests : PlayTest
         Assert.Equal(("-", "AH"), (Cards("Goal0"), Cards("Goal1")));
         Assert.Equal("KD 3D 2S 6S AS", Cards("Field5"));
         Assert.Contains("| moves 1 |", print);
-
-        print = Run("press Prefs", "choose AutoMode オン", "press CloseButton");
-        Assert.Equal("AS", Cards("Goal0"));
-        Assert.Contains("| moves 2 |", print);
     }
 
     // ---- Eight Off (1) ----

@@ -14,6 +14,18 @@ public class StartTests : HostTest
         Assert.Equal("5C AD 10S QS 10H JH QC", Cards("Field0"));
         Assert.Equal("4D 2H 3S 5D 7C 8D", Cards("Field7"));
     }
+
+    [Fact]
+    public void AFaultInAUiCallbackIsShownAndTheNextCommandStillRuns()
+    {
+        Host.Start();
+        for (int i = 0; i < 9; i++) Run("press Next");
+        Run("press Number", "choose history 3", "key escape");
+
+        Assert.Contains("error: GameHistoryManager.ChangeDropdown: System.IndexOutOfRangeException", Run("choose history 0"));
+        Assert.Contains("フリーセル #2 |", Run("choose history 1"));
+        EngineHost.Errors.Clear();
+    }
 }
 
 public class DealTests : HostTest

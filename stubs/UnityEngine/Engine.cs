@@ -74,7 +74,6 @@ namespace UnityEngine
     /// <summary>An orthographic camera looking down +z; screen pixels have their origin bottom left.</summary>
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
 
         public float aspect => (float)Screen.width / Screen.height;
@@ -186,7 +185,6 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, uint extrude = 0,
                                     SpriteMeshType meshType = SpriteMeshType.Tight, Vector4 border = default)
@@ -194,7 +192,7 @@ namespace UnityEngine
             if (texture == null) throw new ArgumentException("Sprite.Create: texture is null");
             if (rect.x < 0 || rect.y < 0 || rect.xMax > texture.width || rect.yMax > texture.height)
                 throw new ArgumentException($"Could not create sprite ({rect}) from a {texture.width}x{texture.height} texture");
-            return new Sprite { texture = texture, rect = rect, name = texture.name };
+            return new Sprite { texture = texture, name = texture.name };
         }
     }
 
@@ -282,16 +280,7 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0)
             => Values.TryGetValue(key, out string s) && int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out int v) ? v : defaultValue;
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-            => Values.TryGetValue(key, out string s) && float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : defaultValue;
-
-        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out string s) ? s : defaultValue;
-
         public static void SetInt(string key, int value) => Values[key] = value.ToString(CultureInfo.InvariantCulture);
-        public static void SetFloat(string key, float value) => Values[key] = value.ToString(CultureInfo.InvariantCulture);
-        public static void SetString(string key, string value) => Values[key] = value;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) => Values.Remove(key);
 
         public static void Save()
         {

@@ -171,7 +171,6 @@ namespace UnityEngine
 
         public GameObject gameObject => itsGameObject;
         public Transform transform => itsGameObject.transform;
-        public string tag { get => itsGameObject.tag; set => itsGameObject.tag = value; }
         public override string name { get => itsGameObject.name; set => itsGameObject.name = value; }
 
         public T GetComponent<T>() => itsGameObject.GetComponent<T>();
@@ -283,7 +282,6 @@ namespace UnityEngine
 
         public void StopCoroutine(string methodName) => EngineHost.StopCoroutines(this, c => c.methodName == methodName);
         public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(this, c => c == routine);
-        public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutines(this, c => c.routine == routine);
     }
 
     public class YieldInstruction { }

@@ -14,7 +14,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction> itsListeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => itsListeners.Add(call);
-        public void RemoveAllListeners() => itsListeners.Clear();
 
         public void Invoke()
         {
@@ -27,7 +26,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction<T0>> itsListeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => itsListeners.Add(call);
-        public void RemoveAllListeners() => itsListeners.Clear();
 
         public void Invoke(T0 arg0)
         {
@@ -62,7 +60,6 @@ namespace UnityEngine.UI
     {
         public Sprite highlightedSprite;
         public Sprite pressedSprite;
-        public Sprite selectedSprite;
         public Sprite disabledSprite;
     }
 
@@ -112,11 +109,9 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         public class OnChangeEvent : UnityEvent<string> { }
-        public class SubmitEvent : UnityEvent<string> { }
 
         [SerializeField] private string itsText = "";
         [NonSerialized] public OnChangeEvent onValueChanged = new OnChangeEvent();
-        [NonSerialized] public SubmitEvent onEndEdit = new SubmitEvent();
 
         public string text
         {
@@ -137,7 +132,6 @@ namespace UnityEngine.UI
     {
         public Transform content;
         public float verticalNormalizedPosition;
-        public float horizontalNormalizedPosition;
     }
 
     /// <summary>
@@ -151,7 +145,6 @@ namespace UnityEngine.UI
             public string text;
             public Sprite image;
 
-            public OptionData() { }
             public OptionData(string text) { this.text = text; }
             public OptionData(Sprite image) { this.image = image; }
         }
@@ -160,7 +153,6 @@ namespace UnityEngine.UI
 
         public Transform template;
         public Text captionText;
-        public Image captionImage;
         public List<OptionData> options = new List<OptionData>();
         [SerializeField] private int itsValue;
         [NonSerialized] public DropdownEvent onValueChanged = new DropdownEvent();
@@ -187,7 +179,6 @@ namespace UnityEngine.UI
         {
             OptionData data = v < options.Count ? options[v] : null;
             if (captionText != null) captionText.text = data?.text ?? "";
-            if (captionImage != null) captionImage.sprite = data?.image;
         }
 
         public void ClearOptions()
