@@ -316,6 +316,8 @@ public class GameMapManager : DialogManager
     {
         MntBtnDisable();
         itsScoreManager.CommandForget();
+        Destroy(itsGameMapImage.texture);
+        Destroy(itsDetailMapImage.texture);
         // After a reset or restore the statistics and map are rebuilt from the new data.
         MakeGameInfo();
         MakeGameMap();
@@ -326,6 +328,8 @@ public class GameMapManager : DialogManager
     {
         MntBtnDisable();
         itsScoreManager.CommandRestore();
+        Destroy(itsGameMapImage.texture);
+        Destroy(itsDetailMapImage.texture);
         MakeGameInfo();
         MakeGameMap();
     }

@@ -40,8 +40,8 @@ public class GameMasterController : MonoBehaviour
     private bool itsAutoTest;
 
     /// <summary>
-    /// This holds a fixed 1000 snapshots; each move takes one more slot, and nothing shown caps the
-    /// count, so a game past 999 moves would overflow the table.
+    /// This starts with 1000 snapshots; each move takes one more slot, and the table doubles when a
+    /// game fills it.
     /// </summary>
     private int[][] itsHistoryTable = new int[1000][];
     private int itsHistoryPoint = -1;           // 手順記憶
@@ -452,6 +452,7 @@ public class GameMasterController : MonoBehaviour
         itsHistoryPoint++;
         // A new move discards the redo steps past the current point.
         itsHistoryEnd = itsHistoryPoint;
+        if (itsHistoryPoint == itsHistoryTable.Length) System.Array.Resize(ref itsHistoryTable, itsHistoryPoint * 2);
         itsHistoryTable[itsHistoryPoint] = itsGameRule.MakeSnapshot();
 
         itsConsole.SetNavState(2);

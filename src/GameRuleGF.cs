@@ -73,7 +73,7 @@ public class GameRuleGF : GameRule {
                 CardHolderController holder = itsCardHolder[theHolder];
                 holder.SelectCard(holder.RefCardCount() - 1);
                 itsSelectHolder = theHolder;
-                itsSelectCard = theOrder;
+                itsSelectCard = holder.RefCardCount() - 1;
             }
             else {
                 itsAudioPlayer.PlayBoo();

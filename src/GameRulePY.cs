@@ -232,7 +232,7 @@ public class GameRulePY : GameRule
             for (int aCell1 = 34; 28 < aCell1; aCell1--)
             {
                 aCardValue = itsCardHolder[aCell1].RefCardCount();
-                if( 0 < aCardValue )
+                if( ( 0 < aCardValue ) && BlockTest( aCell1 ) )
                 {
                     (int, int, bool) aCardInfo = itsCardHolder[aCell1].RefCard(-1).GetComponent<GameCardController>().RefCardType();
                     if ( aCardInfo.Item2 == 12)

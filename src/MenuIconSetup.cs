@@ -58,21 +58,21 @@ public class MenuIconSetup : MonoBehaviour
             myOptions[k].image =itsIconSprites[k];
         }
         // Refreshes the shown item without firing the change handler.
-        myColorSelect.SetValueWithoutNotify(0);
+        myColorSelect.RefreshShownValue();
 
         myOptions =myAnimation.options;
         for (k =0; k <5; k ++)
         {
             myOptions[k].image =itsIconSprites[k +8];
         }
-        myAnimation.SetValueWithoutNotify(0);
+        myAnimation.RefreshShownValue();
 
         myOptions =myCardTexture.options;
         for (k =0; k <3; k ++)
         {
             myOptions[k].image =itsIconSprites[k +13];
         }
-        myCardTexture.SetValueWithoutNotify(0);
+        myCardTexture.RefreshShownValue();
 
         // The sprites are kept in a static array, so they outlive this component.
         Destroy(this);

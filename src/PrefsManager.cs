@@ -146,7 +146,7 @@ public class PrefsManager :  DialogManager
         }
 
         //Background Color
-        if (0 <= itsColorSelectNew)
+        if (0 <= itsColorSelectNew && itsColorSelectNew != itsColorSelectOld)
         {
             if (itsColorSelectNew != itsColorSelectOld)     //Changed
             {

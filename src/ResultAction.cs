@@ -28,9 +28,8 @@ public class ResultAction : MonoBehaviour
         int theCurrentLevel = theNumberClear < 16000 ? 1 : 2;
         itsBusyFlag = true;
 
-        // The sprite is rebuilt only when the level rises, so a level 2 sprite stays after a later
-        // low score.
-        if (itsSpriteLevel < theCurrentLevel)
+        // The sprite is rebuilt only when the level changes.
+        if (itsSpriteLevel != theCurrentLevel)
         {
             Vector2 thePivot = new Vector2(0.5f, 0.5f);
             float thePixelsUnit = 100f;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -62,6 +63,21 @@ public class ClearTests : JobTest
         Assert.Equal("5152", score[2]);
         Assert.Equal(new[] { "1", "1" }, score.Skip(32000));
         Assert.Equal(score, File.ReadAllLines(Assert.Single(Backups("Backup06"))));
+    }
+
+    [Fact]
+    public void TheSplashShowsTheLevelOfTheClearedDealCountEachTime()
+    {
+        Directory.CreateDirectory(DataPath);
+        File.WriteAllLines(Path.Combine(DataPath, "Score06"), Enumerable.Range(0, 32002).Select(i => i < 16000 ? "5152" : i < 32000 ? "n" : "16000"));
+        Host.Start();
+        Image splash = Host.Result.transform.Find("ResultPanel").GetComponent<Image>();
+        PlayGolfDeal3(51);
+        Assert.Equal(128, splash.sprite.rect.y);
+
+        Run("press Map", "hold m s 5.5", "press ForgetButton", "press CloseButton", "press Back");
+        Assert.Contains("seen: result splash", Run("rclick " + GolfDeal3[50]));
+        Assert.Equal(0, splash.sprite.rect.y);
     }
 }
 
@@ -222,6 +238,24 @@ public class UndoRedoTests : JobTest
         Assert.Contains("NavStop", Run("wheel up"));
         Assert.Equal(moved, Board());
     }
+
+    [Fact]
+    public void TheThousandthMoveOfADealIsRecordedAndUndone()
+    {
+        Host.Start();
+        // The history stands as after 998 moves.
+        int[][] table = GameHost.Get<int[][]>(Host.Master, "itsHistoryTable");
+        for (int i = 1; i < 999; i++) table[i] = table[0];
+        foreach (string field in new[] { "itsHistoryPoint", "itsHistoryEnd" })
+            typeof(GameMasterController).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Host.Master, 998);
+
+        Run("click 8D", "click Free0");
+        string move999 = Board();
+        Run("click 7C", "click Free1");
+        Assert.Equal("7C", Cards("Free1"));
+        Assert.Contains("NavUndo", Run("press Back"));
+        Assert.Equal(move999, Board());
+    }
 }
 
 // 14. The map dialog.
@@ -307,6 +341,11 @@ public class PrefsTests : JobTest
         Assert.Equal(Sprites.GetMarkN(0), Host.Holder("Goal0").transform.Find("HolderMark").GetComponent<SpriteRenderer>().sprite);
         Assert.Contains("background: 187,204,102 |", light);
         Assert.Contains("background: 0,51,102 |", Host.View());
+
+        // Custom is saved: a preset, then custom again, then a slider applies what the sample shows.
+        Run("press Prefs", "choose ColorSelect 5", "choose ColorSelect 7", "drag BlueSlider 15");
+        Assert.Contains("sample 187,204,255", Prefs());
+        Assert.Contains("background: 187,204,255 |", Run("press CloseButton"));
     }
 
     [Fact]

@@ -185,6 +185,7 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, uint extrude = 0,
                                     SpriteMeshType meshType = SpriteMeshType.Tight, Vector4 border = default)
@@ -192,7 +193,7 @@ namespace UnityEngine
             if (texture == null) throw new ArgumentException("Sprite.Create: texture is null");
             if (rect.x < 0 || rect.y < 0 || rect.xMax > texture.width || rect.yMax > texture.height)
                 throw new ArgumentException($"Could not create sprite ({rect}) from a {texture.width}x{texture.height} texture");
-            return new Sprite { texture = texture, name = texture.name };
+            return new Sprite { texture = texture, rect = rect, name = texture.name };
         }
     }
 

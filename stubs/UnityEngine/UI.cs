@@ -175,6 +175,8 @@ namespace UnityEngine.UI
             if (sendCallback) onValueChanged.Invoke(v);
         }
 
+        public void RefreshShownValue() => RefreshShownValue(itsValue);
+
         private void RefreshShownValue(int v)
         {
             OptionData data = v < options.Count ? options[v] : null;
