@@ -486,7 +486,6 @@ public partial class GameHost
         var volumePanel = Obj("VolumePanel", t, -200, -40);
         Info("VolumeInfo", volumePanel.transform, "PrefsVolume");
         volumeText = Txt("VolumeValue", volumePanel.transform, 250, 0);
-        var volumeLabel = volumeText.gameObject.AddComponent<TextProxy>();
         var volumeSlider = Sld("VolumeSlider", volumePanel.transform, 100, 0, 1000, null);
 
         // Volume components live outside the dialog, active from the start, so the saved volume applies at once.
@@ -499,7 +498,7 @@ public partial class GameHost
         vol.AddComponent<LoopAudio>();
         Set(volSetting, "itsAudioVolumeSlider", volumeSlider);
         Set(volSetting, "isSelfAvail", true);
-        Set(volSetting, "itsAudioVolumeDisplay", volumeLabel);
+        Set(volSetting, "itsAudioVolumeDisplay", volumeText);
         volumeSlider.onValueChanged.AddListener(volSetting.ChangeAudioVolume);
 
         // Rules.

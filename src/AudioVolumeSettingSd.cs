@@ -13,7 +13,7 @@ public class AudioVolumeSettingSd : MonoBehaviour
     [SerializeField]
     private bool isSelfAvail;
     [SerializeField]
-    private TextProxy itsAudioVolumeDisplay;
+    private Text itsAudioVolumeDisplay;
 
     private AudioVolumeManager itsAudioVolumeManager;
     private LoopAudio itsLoopAudio;
