@@ -128,23 +128,23 @@ public class GameScoreManager : MonoBehaviour
   {
     if (itsScorePhase == enumScorePhase.MOVE) { itsScorePhase = enumScorePhase.CLEAR; } //クリア
     if ((0 < itsGameNumber) && (itsScorePhase == enumScorePhase.CLEAR)) {
-      bool sb = false;
+      bool theUpdateFlag = false;
       // A score of 0 means played but never cleared, so only positive scores are compared for a
       // better move count.
       if (0 < itsScoreTable[itsTableIndex]) {
         if (theMoveCount < itsScoreTable[itsTableIndex]) {
           itsScoreTable[itsTableIndex] = theMoveCount;
           itsConsole.SetRecord(itsScoreTable[itsTableIndex], itsGoalTable[itsTableIndex]);
-          sb = true;
+          theUpdateFlag = true;
         }
       } else { //unplayed | 未解決
         // The first clear overwrites the goal count recorded while playing with the one passed in.
         itsGoalTable[itsTableIndex] = theGoalCount;
         itsScoreTable[itsTableIndex] = theMoveCount;
         itsConsole.SetRecord(itsScoreTable[itsTableIndex], itsGoalTable[itsTableIndex]);
-        sb = true;
+        theUpdateFlag = true;
       }
-      if (sb) { //文字列テーブルデータ更新
+      if (theUpdateFlag) { //文字列テーブルデータ更新
         itsStringTable[itsTableIndex] = (itsScoreTable[itsTableIndex] * 100 + itsGoalTable[itsTableIndex]).ToString();
       }
       // A clear also counts as a game played, because after CLEAR the phase is no longer MOVE and
@@ -198,31 +198,31 @@ public class GameScoreManager : MonoBehaviour
 
   ///<summary>指定番号の次に未解決の番号を取得</summary>
   ///<remarks>
-  ///<para>[0,MAX_GAMENUMBER-1]</para>
+  ///<para>[1,MAX_GAMENUMBER]</para>
   ///</remarks>
-  public int GetChallengeNumber(int theGameNumberX)
+  public int GetChallengeNumber(int theGameNumber)
   {
     // Deal numbers start at 1 and the table starts at 0; a number outside 1..MAX_GAMENUMBER is out
     // of range.
-    int gnx = theGameNumberX - 1; //0インデックスに変換
-    int gny = gnx;
-    int gnz = -1;
+    int theStartIndex = theGameNumber - 1; //0インデックスに変換
+    int theResultIndex = theStartIndex;
+    int theFallbackIndex = -1;
     // A deal never tried is returned as it is. Otherwise the search wraps round for the next
     // untried deal and falls back to the first tried but uncleared one, counting the starting deal
     // itself.
-    if (0 <= itsScoreTable[gnx]) { //0以上なら
-      if (itsScoreTable[gnx] == 0) { gnz = gnx; } //すり抜けた場合用の設定
+    if (0 <= itsScoreTable[theStartIndex]) { //0以上なら
+      if (itsScoreTable[theStartIndex] == 0) { theFallbackIndex = theStartIndex; } //すり抜けた場合用の設定
       for (int i = 1; i < MAX_GAMENUMBER; i++) {
-        int gnt = (gnx + i) % MAX_GAMENUMBER;
-        if (itsScoreTable[gnt] < 0) { //未解決のみ選ぶ
-          gny = gnt;
+        int theIndex = (theStartIndex + i) % MAX_GAMENUMBER;
+        if (itsScoreTable[theIndex] < 0) { //未解決のみ選ぶ
+          theResultIndex = theIndex;
           break;
-        } else if ((gnz < 0) && (itsScoreTable[gnt] == 0)) { gnz = gnt; } //すり抜け記録
+        } else if ((theFallbackIndex < 0) && (itsScoreTable[theIndex] == 0)) { theFallbackIndex = theIndex; } //すり抜け記録
       }
       // When every deal has been cleared, the starting number is returned unchanged.
-      if ((gny == gnx) && (0 <= gnz)) { gny = gnz; } //前処理なし時にすり抜け記録があれば
+      if ((theResultIndex == theStartIndex) && (0 <= theFallbackIndex)) { theResultIndex = theFallbackIndex; } //前処理なし時にすり抜け記録があれば
     }
-    return gny + 1; //1インデックスに戻す
+    return theResultIndex + 1; //1インデックスに戻す
   }
 
   ///<summary>ゲーム情報を返送</summary>
@@ -234,17 +234,17 @@ public class GameScoreManager : MonoBehaviour
   ///<summary>クリア数、解決数、クリア数、ゲーム数を返送</summary>
   public (int, int, int, int) GetGameScores()
   {
-    int gs3 = 0;
-    int gs1 = 0;
-    foreach (int gs2 in itsScoreTable) {
-      if (0 <= gs2) {
-        gs1++;
+    int theNumberClear = 0;
+    int theNumberTotal = 0;
+    foreach (int theScore in itsScoreTable) {
+      if (0 <= theScore) {
+        theNumberTotal++;
         // The first value counts cleared deals, the second counts every deal tried, including
         // cleared ones.
-        if (0 < gs2) { gs3++; }
+        if (0 < theScore) { theNumberClear++; }
       }
     }
-    return (gs3, gs1, itsClearCount, itsGameCount);
+    return (theNumberClear, theNumberTotal, itsClearCount, itsGameCount);
   }
 
   ///<summary>指定番号のスコアを返送</summary>
@@ -256,19 +256,19 @@ public class GameScoreManager : MonoBehaviour
   ///<summary>マップテーブルを返送</summary>
   public int[] GetMapTable()
   {
-    int[] m1 = new int[MAX_GAMENUMBER];
+    int[] theMapTable = new int[MAX_GAMENUMBER];
     for (int i = 0; i < MAX_GAMENUMBER; i++) {
-      int s2 = itsScoreTable[i];
-      if (s2 < 0) {
+      int theScore = itsScoreTable[i];
+      if (theScore < 0) {
         // Map codes are 0 for untried, 1 for tried but not cleared, and 2 for cleared.
-        m1[i] = 0;
-      } else if (0 < s2) {
-        m1[i] = 2;
+        theMapTable[i] = 0;
+      } else if (0 < theScore) {
+        theMapTable[i] = 2;
       } else {
-        m1[i] = 1;
+        theMapTable[i] = 1;
       }
     }
-    return m1;
+    return theMapTable;
   }
 
   ///<summary>ロード処理</summary>
@@ -306,10 +306,10 @@ public class GameScoreManager : MonoBehaviour
           itsGoalTable[i] = 0;
         } else { //0以上
           try {
-            int ss1 = int.Parse(itsStringTable[i]);
+            int theValue = int.Parse(itsStringTable[i]);
             // Splits the stored number back into moves and goals, so "8712" gives 87 and 12.
-            itsScoreTable[i] = ss1 / 100;
-            itsGoalTable[i] = ss1 % 100;
+            itsScoreTable[i] = theValue / 100;
+            itsGoalTable[i] = theValue % 100;
           } catch (Exception) { //文字列変換失敗
             itsStringTable[i] = "n";
             itsScoreTable[i] = -1;
@@ -386,38 +386,38 @@ public class GameScoreManager : MonoBehaviour
   ///<summary>テーブル復元</summary>
   private void RestoreScoreTable()
   {
-    string[] r1;
+    string[] theBackupLines;
     try {
-      r1 = File.ReadAllLines(itsBackupFile);
-      if (r1.Length != MAX_GAMENUMBER + 2) { r1 = null; } //データ形式異常
+      theBackupLines = File.ReadAllLines(itsBackupFile);
+      if (theBackupLines.Length != MAX_GAMENUMBER + 2) { theBackupLines = null; } //データ形式異常
     } catch (Exception) {
-      r1 = null; //ファイル読込み失敗
+      theBackupLines = null; //ファイル読込み失敗
     }
-    if (r1 != null) {
+    if (theBackupLines != null) {
       for (int i = 0; i < MAX_GAMENUMBER; i++) {
-        if (r1[i] != "n") { //解決手数を取得
-          int r3;
+        if (theBackupLines[i] != "n") { //解決手数を取得
+          int theValue;
           try {
-            r3 = int.Parse(r1[i]);
+            theValue = int.Parse(theBackupLines[i]);
           } catch (Exception) { //文字列変換失敗
-            r3 = -1;
+            theValue = -1;
           }
-          if (0 <= r3) {
-            int r4 = r3 / 100;
-            int r5 = r3 % 100;
+          if (0 <= theValue) {
+            int theMoves = theValue / 100;
+            int theGoals = theValue % 100;
             // Restore merges rather than replaces. An untried deal takes the backup score, a
             // cleared score keeps the lower of the two move counts, and goals keep the larger
             // value.
             if (itsScoreTable[i] < 0) {
-              itsScoreTable[i] = r4;
-            } else if (0 < r4) {
+              itsScoreTable[i] = theMoves;
+            } else if (0 < theMoves) {
               if (itsScoreTable[i] == 0) {
-                itsScoreTable[i] = r4;
+                itsScoreTable[i] = theMoves;
               } else {
-                itsScoreTable[i] = Mathf.Min(itsScoreTable[i], r4);
+                itsScoreTable[i] = Mathf.Min(itsScoreTable[i], theMoves);
               }
             }
-            itsGoalTable[i] = Mathf.Max(itsGoalTable[i], r5);
+            itsGoalTable[i] = Mathf.Max(itsGoalTable[i], theGoals);
           }
         }
         if (itsScoreTable[i] < 0) { //未解決処理
@@ -426,22 +426,22 @@ public class GameScoreManager : MonoBehaviour
           itsStringTable[i] = (itsScoreTable[i] * 100 + itsGoalTable[i]).ToString();
         }
       }
-      int r2;
+      int theCount;
       try { //ゲーム再開数
-        r2 = int.Parse(r1[MAX_GAMENUMBER]);
+        theCount = int.Parse(theBackupLines[MAX_GAMENUMBER]);
       } catch (Exception) { //文字列変換失敗
-        r2 = 0;
+        theCount = 0;
       }
       // Counters are added to the current ones, so restoring the same backup twice counts its
       // games twice.
-      itsGameCount += r2;
+      itsGameCount += theCount;
       itsStringTable[MAX_GAMENUMBER] = itsGameCount.ToString();
       try { //クリア数
-        r2 = int.Parse(r1[MAX_GAMENUMBER + 1]);
+        theCount = int.Parse(theBackupLines[MAX_GAMENUMBER + 1]);
       } catch (Exception) { //文字列変換失敗
-        r2 = 0;
+        theCount = 0;
       }
-      itsClearCount += r2;
+      itsClearCount += theCount;
       itsStringTable[MAX_GAMENUMBER + 1] = itsClearCount.ToString();
     }
     itsDirtyFlag = true;
@@ -479,20 +479,20 @@ public class GameScoreManager : MonoBehaviour
     if (Directory.Exists(itsSavePath)) {
       // Each game type has its own file, named with a two-digit suffix, for example type 3 gives
       // "Score03".
-      itsSaveFile = Path.Combine(itsSavePath, String.Format("{0}{1}", "Score", itsGameType.ToString("D2")));
+      itsSaveFile = Path.Combine(itsSavePath, String.Format("Score{0}", itsGameType.ToString("D2")));
       itsSaveAvailFlag = true;
     } else {
       itsSaveFile = "";
       itsSaveAvailFlag = false;
     }
     if (itsBackupPath == "") {
-      string bp1 = Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify);
+      string thePersonalPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify);
       // On macOS the Personal folder is the home folder, so Documents is used when it exists.
       if (Application.platform == RuntimePlatform.OSXPlayer || Application.platform == RuntimePlatform.OSXEditor) {
-        string bp2 = Path.Combine(bp1, "Documents");
-        if (Directory.Exists(bp2)) { bp1 = bp2; } //Documents フォルダを利用
+        string theDocumentsPath = Path.Combine(thePersonalPath, "Documents");
+        if (Directory.Exists(theDocumentsPath)) { thePersonalPath = theDocumentsPath; } //Documents フォルダを利用
       }
-      itsBackupPath = Path.Combine(Path.Combine(bp1, "fenrilix"), "MsFREECELL");
+      itsBackupPath = Path.Combine(Path.Combine(thePersonalPath, "fenrilix"), "MsFREECELL");
       if (!Directory.Exists(itsBackupPath)) {
         try {
           Directory.CreateDirectory(itsBackupPath);
@@ -504,7 +504,7 @@ public class GameScoreManager : MonoBehaviour
       }
     }
     if (itsBackupPath != "") { //2次利用試行
-      itsBackupFile = Path.Combine(itsBackupPath, String.Format("{0}{1}", "Backup", itsGameType.ToString("D2")));
+      itsBackupFile = Path.Combine(itsBackupPath, String.Format("Backup{0}", itsGameType.ToString("D2")));
       itsBackupAvailFlag = true;
     } else {
       itsBackupFile = "";
@@ -519,7 +519,7 @@ public class GameScoreManager : MonoBehaviour
       try {
         // The copy's name adds "at" and a timestamp to the backup name; if a file with that name
         // already exists the copy throws and is skipped.
-        File.Copy(itsBackupFile, String.Format("{0}{1}{2}", itsBackupFile, "at", DateTimeUtil.GetTimeStamp(false)));
+        File.Copy(itsBackupFile, String.Format("{0}at{1}", itsBackupFile, DateTimeUtil.GetTimeStamp(false)));
       } catch (Exception) { /* 何もしない */ }
     }
   }
