@@ -85,7 +85,7 @@ public class GameRuleEO : GameRule {
     /// </summary>
     protected override CardHolderController AutoMove() {
         CardHolderController holder = null;
-        int[] goalpair = new int[4];
+        int[] goalcount = new int[4];
         if (0 <= itsSelectHolder) {
             itsCardHolder[itsSelectHolder].SelectCard(999);
             itsSelectHolder = -1;
@@ -94,14 +94,14 @@ public class GameRuleEO : GameRule {
         for (int order = 0; order < 4; ++order) {
             // A goal's card count equals the Number of the next card it accepts, e.g. a goal
             // holding 3 cards takes Number 3.
-            goalpair[order] = itsGoalCell[order].RefCardCount();
+            goalcount[order] = itsGoalCell[order].RefCardCount();
         }
         for (int n = 4; n < 20; n++) {
             int max = itsCardHolder[n].RefCardCount();
             if (0 < max) {
                 var value = itsCardHolder[n].RefCard(-1).GetComponent<GameCardController>().RefCardType();
                 // Goal index equals suite, so itsCardHolder[value.Suite] is that suite's goal.
-                if ((value.Suite == itsAutoMoveSuite) && (value.Number == goalpair[value.Suite])) {
+                if ((value.Suite == itsAutoMoveSuite) && (value.Number == goalcount[value.Suite])) {
                     itsCardHolder[n].SelectCard(max - 1);
                     itsSelectHolder = n;
                     itsSelectCard = max - 1;
@@ -117,7 +117,7 @@ public class GameRuleEO : GameRule {
                 int max = itsCardHolder[n].RefCardCount();
                 if (0 < max) {
                     var value = itsCardHolder[n].RefCard(-1).GetComponent<GameCardController>().RefCardType();
-                    if ((value.Suite != itsAutoMoveSuite) && (value.Number == goalpair[value.Suite])) {
+                    if ((value.Suite != itsAutoMoveSuite) && (value.Number == goalcount[value.Suite])) {
                         itsCardHolder[n].SelectCard(max - 1);
                         itsSelectHolder = n;
                         itsSelectCard = max - 1;
@@ -324,13 +324,13 @@ public class GameRuleEO : GameRule {
                 else {
                     // Counts empty free cells and empty fields together; a run of N cards needs at
                     // least N empty holders, e.g. 3 cards need 3.
-                    int target = 0;
+                    int blank = 0;
                     for (int n = 4; n < 20; n++) {
                         if (itsCardHolder[n].RefCardCount() == 0) {
-                            target++;
+                            blank++;
                         }
                     }
-                    if (fromn <= target) {
+                    if (fromn <= blank) {
                         MoveSelected(theHolder);
                     }
                     else {

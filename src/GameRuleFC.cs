@@ -82,7 +82,7 @@ public class GameRuleFC : GameRule {
     protected override CardHolderController AutoMove() {
         CardHolderController holder = null;
         bool[] ok = new bool[4];
-        int[] goalpair = new int[4];
+        int[] goalcount = new int[4];
         // Starts above any possible count so the first goal sets the minimum.
         int goalmin = 14;
         if (0 <= itsSelectHolder) {
@@ -91,13 +91,13 @@ public class GameRuleFC : GameRule {
             itsSelectCard = 999;
         }
         for (int order = 0; order < 4; ++order) {
-            goalpair[order] = itsGoalCell[order].RefCardCount();
-            goalmin = Mathf.Min(goalmin, goalpair[order]);
+            goalcount[order] = itsGoalCell[order].RefCardCount();
+            goalmin = Mathf.Min(goalmin, goalcount[order]);
         }
         for (int order = 0; order < 4; ++order) {
             // Only suites whose goal is at the minimum may take a card, e.g. counts 3,2,2,4 allow
             // suites 1 and 2 with Number 2.
-            ok[order] = goalpair[order] == goalmin;
+            ok[order] = goalcount[order] == goalmin;
         }
         for (int n = 4; n < 16; n++) {
             int max = itsCardHolder[n].RefCardCount();
@@ -321,13 +321,13 @@ public class GameRuleFC : GameRule {
                 else {
                     // Counts empty free cells and fields together; a run of N cards needs at least
                     // N of them.
-                    int target = 0;
+                    int blank = 0;
                     for (int n = 4; n < 16; n++) {
                         if (itsCardHolder[n].RefCardCount() == 0) {
-                            target++;
+                            blank++;
                         }
                     }
-                    if (fromn <= target) {
+                    if (fromn <= blank) {
                         MoveSelected(theHolder);
                     }
                     else {

@@ -36,10 +36,10 @@ public class GameRuleGF : GameRule {
             itsAudioPlayer.PlayCardStep(1.5f);
         }
         else if (theSubPhase < 8) {
-            int holder = theSubPhase - 1;
+            int field = theSubPhase - 1;
             for (int order = 0; order < 5; order++) {
                 GameObject card = itsCardSet.GetNextCard(true);
-                itsFieldCell[holder].SetCard(card, 0.0f);
+                itsFieldCell[field].SetCard(card, 0.0f);
             }
             result = true;
             itsAudioPlayer.PlayCardStep(1.5f);

@@ -46,8 +46,8 @@ public class GameRuleKD : GameRule
         bool aResult = false;
         if( theSubPhase < 7 )
         {
-            int aHolderIdx;
-            for( aHolderIdx = 0; aHolderIdx <= theSubPhase; aHolderIdx++ )
+            int aCardIdx;
+            for( aCardIdx = 0; aCardIdx <= theSubPhase; aCardIdx++ )
             {
                 aCardObj = itsCardSet.GetNextCard( false );
                 // Cards are dealt face down here; PostMove is what turns the last card of each
@@ -102,23 +102,23 @@ public class GameRuleKD : GameRule
         {
             isMatchs[aCell] = ( aSuiteCounts[aCell] == aMinSuiteCount );
         }
-        int aCardValue;
+        int aCardCount;
         int aCell1;
 
         // Checks the tableau and the waste (holders 4-11) and always skips the stock.
         for( aCell1 = 4; aCell1 < 12; aCell1++ )
         {
-            aCardValue = itsCardHolder[aCell1].RefCardCount();
-            if( 0 < aCardValue )
+            aCardCount = itsCardHolder[aCell1].RefCardCount();
+            if( 0 < aCardCount )
             {
                 (int, int, bool) aCardInfo = itsCardHolder[aCell1].RefCard( -1 ).GetComponent<GameCardController>().RefCardType();
                 // First pass keeps feeding the suit that was last moved, so a run of one suit
                 // finishes before another suit is started.
                 if( ( aCardInfo.Item1 == itsAutoMoveSuite ) && isMatchs[aCardInfo.Item1] && ( aCardInfo.Item2 == aMinSuiteCount ) )
                 {
-                    itsCardHolder[aCell1].SelectCard( aCardValue - 1 );
+                    itsCardHolder[aCell1].SelectCard( aCardCount - 1 );
                     itsSelectHolder = aCell1;
-                    itsSelectCard = aCardValue - 1;
+                    itsSelectCard = aCardCount - 1;
                     // Foundation index equals suit, so the suit value picks the goal holder.
                     aResult = itsCardHolder[aCardInfo.Item1];
                     break;
@@ -129,16 +129,16 @@ public class GameRuleKD : GameRule
         {
             for( aCell1 = 4; aCell1 < 12; aCell1++ )
             {
-                aCardValue = itsCardHolder[aCell1].RefCardCount();
-                if( 0 < aCardValue )
+                aCardCount = itsCardHolder[aCell1].RefCardCount();
+                if( 0 < aCardCount )
                 {
                     var cardInfo = itsCardHolder[aCell1].RefCard( -1 ).GetComponent<GameCardController>().RefCardType();
                     if( ( cardInfo.Item1 != itsAutoMoveSuite ) &&
                         isMatchs[cardInfo.Item1] && ( cardInfo.Item2 == aMinSuiteCount ) )
                     {
-                        itsCardHolder[aCell1].SelectCard( aCardValue - 1 );
+                        itsCardHolder[aCell1].SelectCard( aCardCount - 1 );
                         itsSelectHolder = aCell1;
-                        itsSelectCard = aCardValue - 1;
+                        itsSelectCard = aCardCount - 1;
                         aResult = itsCardHolder[cardInfo.Item1];
                         // Remembers the new suit so the next call prefers it in the first pass.
                         itsAutoMoveSuite = cardInfo.Item1;
@@ -285,7 +285,7 @@ public class GameRuleKD : GameRule
     /// </summary>
     private void CardClick01( int theHolder, int theOrder )
     {
-        int aTargetSrcHolderIndex;
+        int aGoalHolderIndex;
         if( ( 4 <= theHolder ) && ( theHolder <= 11 ) )
         {
             if( ( itsSelectHolder < 0 ) || ( itsSelectHolder == theHolder ) )
@@ -294,13 +294,13 @@ public class GameRuleKD : GameRule
                 if( theOrder == ( itsCardHolder[theHolder].RefCardCount() - 1 ) )
                 {
                     (int, int, bool) aCardInfo = itsCardHolder[theHolder].RefCard( -1 ).GetComponent<GameCardController>().RefCardType();
-                    aTargetSrcHolderIndex = aCardInfo.Item1;
+                    aGoalHolderIndex = aCardInfo.Item1;
                     itsCardHolder[theHolder].SelectCard( theOrder );
                     itsSelectHolder = theHolder;
                     itsSelectCard = theOrder;
-                    if( aCardInfo.Item2 == itsCardHolder[aTargetSrcHolderIndex].RefCardCount() )
+                    if( aCardInfo.Item2 == itsCardHolder[aGoalHolderIndex].RefCardCount() )
                     {
-                        MoveSelected( aTargetSrcHolderIndex );
+                        MoveSelected( aGoalHolderIndex );
                     }
                     else
                     {
@@ -400,10 +400,10 @@ public class GameRuleKD : GameRule
             aHolderCell = itsCardHolder[idx];
             if( 0 < aHolderCell.RefCardCount() )
             {
-                GameCardController aCardObj = aHolderCell.RefCard( -1 ).GetComponent<GameCardController>();
-                if( !aCardObj.RefCardType().Item3 )
+                GameCardController aCardCtlr = aHolderCell.RefCard( -1 ).GetComponent<GameCardController>();
+                if( !aCardCtlr.RefCardType().Item3 )
                 {
-                    aCardObj.SetFlipState( true );
+                    aCardCtlr.SetFlipState( true );
                 }
             }
         }

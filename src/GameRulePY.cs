@@ -138,13 +138,13 @@ public class GameRulePY : GameRule
         bool aResult = false;
         if( theSubPhase < 7 )
         {
-            int aHolderIdx;
-            int aCounter = ( theSubPhase + 1 ) * theSubPhase / 2;
-            for( aHolderIdx = 0; aHolderIdx <= theSubPhase; aHolderIdx++ )
+            int aCardIdx;
+            int aFieldIdx = ( theSubPhase + 1 ) * theSubPhase / 2;
+            for( aCardIdx = 0; aCardIdx <= theSubPhase; aCardIdx++ )
             {
                 aCardObj = itsCardSet.GetNextCard( true );
-                itsFieldCell[aCounter].SetCard( aCardObj, 0.0f );
-                aCounter++;
+                itsFieldCell[aFieldIdx].SetCard( aCardObj, 0.0f );
+                aFieldIdx++;
             }
             aResult = true;
             itsAudioPlayer.PlayCardStep( 0.8f + 0.1f * theSubPhase );
@@ -177,14 +177,14 @@ public class GameRulePY : GameRule
         // pair.
         if( 0 < itsContMoveHolder )
         {
-            int aCardValue = itsCardHolder[itsContMoveHolder].RefCardCount();
+            int aCardCount = itsCardHolder[itsContMoveHolder].RefCardCount();
             if( 0 <= itsSelectHolder )
             {
                 itsCardHolder[itsSelectHolder].SelectCard( 999 );
             }
-            itsCardHolder[itsContMoveHolder].SelectCard( aCardValue - 2 );
+            itsCardHolder[itsContMoveHolder].SelectCard( aCardCount - 2 );
             itsSelectHolder = itsContMoveHolder;
-            itsSelectCard = aCardValue - 2;
+            itsSelectCard = aCardCount - 2;
             aResult = itsCardHolder[0];
             itsContMoveHolder = 0;
         }
@@ -206,20 +206,20 @@ public class GameRulePY : GameRule
             itsSelectCard = 999;
         }
         // フィールドは下から探す
-        int aCardValue;
+        int aCardCount;
         for ( int aCell1 = 28; 0 < aCell1; aCell1--)
         {
             if ( BlockTest( aCell1 ) )
             {
-                aCardValue = itsCardHolder[aCell1].RefCardCount();
-                if (0 < aCardValue)
+                aCardCount = itsCardHolder[aCell1].RefCardCount();
+                if (0 < aCardCount)
                 {
                     (int, int, bool) aCardInfo = itsCardHolder[aCell1].RefCard(-1).GetComponent<GameCardController>().RefCardType();
                     if (  aCardInfo.Item2 == 12)
                     {
-                        itsCardHolder[aCell1].SelectCard(aCardValue - 1);
+                        itsCardHolder[aCell1].SelectCard(aCardCount - 1);
                         itsSelectHolder = aCell1;
-                        itsSelectCard = aCardValue - 1;
+                        itsSelectCard = aCardCount - 1;
                         aResult = itsCardHolder[0];
                         break;
                     }
@@ -231,15 +231,15 @@ public class GameRulePY : GameRule
         {
             for (int aCell1 = 34; 28 < aCell1; aCell1--)
             {
-                aCardValue = itsCardHolder[aCell1].RefCardCount();
-                if( ( 0 < aCardValue ) && BlockTest( aCell1 ) )
+                aCardCount = itsCardHolder[aCell1].RefCardCount();
+                if( ( 0 < aCardCount ) && BlockTest( aCell1 ) )
                 {
                     (int, int, bool) aCardInfo = itsCardHolder[aCell1].RefCard(-1).GetComponent<GameCardController>().RefCardType();
                     if ( aCardInfo.Item2 == 12)
                     {
-                        itsCardHolder[aCell1].SelectCard(aCardValue - 1);
+                        itsCardHolder[aCell1].SelectCard(aCardCount - 1);
                         itsSelectHolder = aCell1;
-                        itsSelectCard = aCardValue - 1;
+                        itsSelectCard = aCardCount - 1;
                         aResult = itsCardHolder[0];
                         break;
                     }
@@ -391,10 +391,10 @@ public class GameRulePY : GameRule
             aHolderCell = itsCardHolder[idx];
             if( 0 < aHolderCell.RefCardCount() )
             {
-                GameCardController aCardObj = aHolderCell.RefCard( -1 ).GetComponent<GameCardController>();
-                if( !aCardObj.RefCardType().Item3 )
+                GameCardController aCardCtlr = aHolderCell.RefCard( -1 ).GetComponent<GameCardController>();
+                if( !aCardCtlr.RefCardType().Item3 )
                 {
-                    aCardObj.SetFlipState( true );
+                    aCardCtlr.SetFlipState( true );
                 }
             }
         }

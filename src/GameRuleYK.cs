@@ -39,20 +39,20 @@ public class GameRuleYK : GameRule
         }
         else
         {
-            int aHolderIdx;
-            for( aHolderIdx = 0; aHolderIdx < theSubPhase; aHolderIdx++ )
+            int aCardIdx;
+            for( aCardIdx = 0; aCardIdx < theSubPhase; aCardIdx++ )
             {
                 aCardObj = itsCardSet.GetNextCard( false );
                 itsFieldCell[theSubPhase].SetCard( aCardObj, 0.0f );
             }
-            for( aHolderIdx = 0; aHolderIdx < 5; aHolderIdx++ )
+            for( aCardIdx = 0; aCardIdx < 5; aCardIdx++ )
             {
                 aCardObj = itsCardSet.GetNextCard( true );
                 itsFieldCell[theSubPhase].SetCard( aCardObj, 0.0f );
             }
             itsAudioPlayer.PlayCardStep( 1.5f );
         }
-        return ( theSubPhase < 6 ) ? ( true ) : ( false );
+        return theSubPhase < 6;
     }
     /// <summary>
     /// This works like the KD version but scans only the columns (4-10). The lowest foundation must
@@ -79,21 +79,21 @@ public class GameRuleYK : GameRule
         {
             isMatchs[aCell] = ( aSuiteCounts[aCell] == aMinSuiteCount );
         }
-        int aCardValue;
+        int aCardCount;
         int aCell1;
 
         for( aCell1 = 4; aCell1 < 11; aCell1++ )
         {
-            aCardValue = itsCardHolder[aCell1].RefCardCount();
-            if( 0 < aCardValue )
+            aCardCount = itsCardHolder[aCell1].RefCardCount();
+            if( 0 < aCardCount )
             {
                 (int, int, bool) aCardInfo = itsCardHolder[aCell1].RefCard( -1 ).GetComponent<GameCardController>().RefCardType();
                 // The card's zero-based rank must equal the lowest foundation count.
                 if( ( aCardInfo.Item1 == itsAutoMoveSuite ) && isMatchs[aCardInfo.Item1] && ( aCardInfo.Item2 == aMinSuiteCount ) )
                 {
-                    itsCardHolder[aCell1].SelectCard( aCardValue - 1 );
+                    itsCardHolder[aCell1].SelectCard( aCardCount - 1 );
                     itsSelectHolder = aCell1;
-                    itsSelectCard = aCardValue - 1;
+                    itsSelectCard = aCardCount - 1;
                     aResult = itsCardHolder[aCardInfo.Item1];
                     break;
                 }
@@ -103,16 +103,16 @@ public class GameRuleYK : GameRule
         {
             for( aCell1 = 4; aCell1 < 11; aCell1++ )
             {
-                aCardValue = itsCardHolder[aCell1].RefCardCount();
-                if( 0 < aCardValue )
+                aCardCount = itsCardHolder[aCell1].RefCardCount();
+                if( 0 < aCardCount )
                 {
                     var cardInfo = itsCardHolder[aCell1].RefCard( -1 ).GetComponent<GameCardController>().RefCardType();
                     if( ( cardInfo.Item1 != itsAutoMoveSuite ) &&
                         isMatchs[cardInfo.Item1] && ( cardInfo.Item2 == aMinSuiteCount ) )
                     {
-                        itsCardHolder[aCell1].SelectCard( aCardValue - 1 );
+                        itsCardHolder[aCell1].SelectCard( aCardCount - 1 );
                         itsSelectHolder = aCell1;
-                        itsSelectCard = aCardValue - 1;
+                        itsSelectCard = aCardCount - 1;
                         aResult = itsCardHolder[cardInfo.Item1];
                         // Remembers this suit so the first pass prefers it next time.
                         itsAutoMoveSuite = cardInfo.Item1;
@@ -231,7 +231,7 @@ public class GameRuleYK : GameRule
     }
     private void CardClick01( int theHolder, int theOrder )
     {
-        int aTargetSrcHolderIndex;
+        int aGoalHolderIndex;
         // Only cards in the columns can be sent up with the secondary button.
         if( 3 < theHolder )
         {
@@ -240,13 +240,13 @@ public class GameRuleYK : GameRule
                 if( theOrder == ( itsCardHolder[theHolder].RefCardCount() - 1 ) )
                 {
                     (int, int, bool) aCardInfo = itsCardHolder[theHolder].RefCard( -1 ).GetComponent<GameCardController>().RefCardType();
-                    aTargetSrcHolderIndex = aCardInfo.Item1;
+                    aGoalHolderIndex = aCardInfo.Item1;
                     itsCardHolder[theHolder].SelectCard( theOrder );
                     itsSelectHolder = theHolder;
                     itsSelectCard = theOrder;
-                    if( aCardInfo.Item2 == itsCardHolder[aTargetSrcHolderIndex].RefCardCount() )
+                    if( aCardInfo.Item2 == itsCardHolder[aGoalHolderIndex].RefCardCount() )
                     {
-                        MoveSelected( aTargetSrcHolderIndex );
+                        MoveSelected( aGoalHolderIndex );
                     }
                     else
                     {
@@ -319,10 +319,10 @@ public class GameRuleYK : GameRule
             aHolderCell = itsCardHolder[idx];
             if( 0 < aHolderCell.RefCardCount() )
             {
-                GameCardController aCardObj = aHolderCell.RefCard( -1 ).GetComponent<GameCardController>();
-                if( !aCardObj.RefCardType().Item3 )
+                GameCardController aCardCtlr = aHolderCell.RefCard( -1 ).GetComponent<GameCardController>();
+                if( !aCardCtlr.RefCardType().Item3 )
                 {
-                    aCardObj.SetFlipState( true );
+                    aCardCtlr.SetFlipState( true );
                 }
             }
         }
