@@ -27,13 +27,13 @@ public class ConsoleHelpProbe : MonoBehaviour
         {
             // 全てのオブジェクトとのオーバーラップを判定する
             Vector2 thePoint = itsCamera.ScreenToWorldPoint(Input.mousePosition);
-            Collider2D[] theCollider = Physics2D.OverlapPointAll(thePoint);
+            Collider2D[] theColliders = Physics2D.OverlapPointAll(thePoint);
             bool theOverlap = false;
 
-            foreach (Collider2D itsTarget in theCollider)
+            foreach (Collider2D theTarget in theColliders)
             {
                 // 自身とオーバーラップしていることを検出したら抜ける
-                if (itsTarget == itsCollider)
+                if (theTarget == itsCollider)
                 {
                     theOverlap = true;
                     break;

@@ -29,17 +29,17 @@ public class ConsoleSpriteProvider : MonoBehaviour
         SpriteMeshType theMeshType = SpriteMeshType.FullRect;
         Vector4 theBorder = new Vector4(16f, 16f, 16f, 16f);
 
-        for (int itsCountV = 0; itsCountV < 12; itsCountV ++)
+        for (int theCountV = 0; theCountV < 12; theCountV ++)
         {
             // Six columns of 48 px. Buttons 0 to 5 and 6 to 11 reuse the same x positions in two
             // vertical blocks.
-            theRect.x = (float)((itsCountV % 6) * 48);
+            theRect.x = (theCountV % 6) * 48;
 
-            for (int itsCountH = 0; itsCountH < 4; itsCountH ++)
+            for (int theCountH = 0; theCountH < 4; theCountH ++)
             {
-                int theIndex = itsCountV * 4 + itsCountH;
+                int theIndex = theCountV * 4 + theCountH;
                 // The four states stack downward. Button 7, state 2 gives x=48 and y=272-96=176.
-                theRect.y = (float)(((itsCountV < 6) ? 464 : 272) - (itsCountH * 48));
+                theRect.y = ((theCountV < 6) ? 464 : 272) - (theCountH * 48);
                 itsButtonSprites[theIndex] = Sprite.Create(itsBaseTexture, theRect, thePivot, thePixelsPerUnit, theExtrude, theMeshType);
                 itsButtonSprites[theIndex].name = "Test_" + theIndex;
             }
@@ -58,15 +58,15 @@ public class ConsoleSpriteProvider : MonoBehaviour
         theRect.width = 32f;
         theRect.height = 32f;
 
-        for (int itsCountV = 0; itsCountV < 2; itsCountV ++)
+        for (int theCountV = 0; theCountV < 2; theCountV ++)
         {
             // Two rows of four 32 px tiles at x 384 to 480, y 480 and 448, fill indexes 0 to 7.
-            theRect.y = (float)(480 - (itsCountV * 32));
+            theRect.y = 480 - (theCountV * 32);
 
-            for (int itsCountH = 0; itsCountH < 4; itsCountH ++)
+            for (int theCountH = 0; theCountH < 4; theCountH ++)
             {
-                int theIndex = itsCountV * 4 + itsCountH;
-                theRect.x = (float)(384 + (itsCountH * 32));
+                int theIndex = theCountV * 4 + theCountH;
+                theRect.x = 384 + (theCountH * 32);
                 itsDialogSprites[theIndex] = Sprite.Create(itsBaseTexture, theRect, thePivot, thePixelsPerUnit, theExtrude, theMeshType);
             }
         }

@@ -25,20 +25,20 @@ public class DialogSpriteProvider : MonoBehaviour
         SpriteMeshType theMeshType = SpriteMeshType.FullRect;
         Vector4 theBorder = new Vector4(16f, 16f, 16f, 16f);
 
-        for (int itsCount = 0; itsCount < 4; itsCount ++)
+        for (int theCount = 0; theCount < 4; theCount ++)
         {
-            theRect.x = (float)(itsCount * 64);
-            itsCloseBtnSprite[itsCount] = Sprite.Create(itsBaseTexture, theRect, thePivot, thePixelsPerUnit, theExtrude, theMeshType);
+            theRect.x = theCount * 64;
+            itsCloseBtnSprite[theCount] = Sprite.Create(itsBaseTexture, theRect, thePivot, thePixelsPerUnit, theExtrude, theMeshType);
         }
 
         theRect.x = 0f;
         theRect.y = 128f;
 
-        for (int itsCount = 0; itsCount < 4; itsCount ++)
+        for (int theCount = 0; theCount < 4; theCount ++)
         {
-            theRect.x = (float)(itsCount * 64);
+            theRect.x = theCount * 64;
             // Tabs use a 16 px border so they can stretch. A fifth tab sprite is cut from y=64.
-            itsTabBtnSprite[itsCount] = Sprite.Create(itsBaseTexture, theRect, thePivot, thePixelsPerUnit, theExtrude, theMeshType, theBorder);
+            itsTabBtnSprite[theCount] = Sprite.Create(itsBaseTexture, theRect, thePivot, thePixelsPerUnit, theExtrude, theMeshType, theBorder);
         }
 
         theRect.x = 0f;
@@ -50,11 +50,11 @@ public class DialogSpriteProvider : MonoBehaviour
         theRect.width = 32f;
         theRect.height = 32f;
 
-        for (int itsCount = 0; itsCount < 4; itsCount ++)
+        for (int theCount = 0; theCount < 4; theCount ++)
         {
             // 32 px info icons are taken from the centre of each 64 px tile, offset 16 px.
-            theRect.x = (float)(16 + (itsCount * 64));
-            itsInfoBtnSprite[itsCount] = Sprite.Create(itsBaseTexture, theRect, thePivot, thePixelsPerUnit, theExtrude, theMeshType);
+            theRect.x = 16 + (theCount * 64);
+            itsInfoBtnSprite[theCount] = Sprite.Create(itsBaseTexture, theRect, thePivot, thePixelsPerUnit, theExtrude, theMeshType);
         }
 
         theRect.x = 86f;

@@ -122,7 +122,7 @@ public class GameMapManager : DialogManager
         }
 
         // The game type indexes the eight-entry name table, so it must be 0 to 7.
-        var (theGameType, theRelength) = itsScoreManager.RefGameInfo();
+        var (theGameType, _) = itsScoreManager.RefGameInfo();
         itsGameTypeText.text = "《" + itsGameTypeString[theGameType] + "》";
         MakeGameInfo();
         MakeGameMap();
@@ -135,27 +135,27 @@ public class GameMapManager : DialogManager
     // ゲームの情報を作る処理
     private void MakeGameInfo()
     {
-        var (itsNumberClear, itsNumberTotal, itsGameClear, itsGameTotal) = itsScoreManager.GetGameScores();
+        var (theNumberClear, theNumberTotal, theGameClear, theGameTotal) = itsScoreManager.GetGameScores();
 
         // パーセント表示を求める
-        itsNumberTotalText.text = itsNumberTotal.ToString();
-        itsNumberClearText.text = itsNumberClear.ToString();
+        itsNumberTotalText.text = theNumberTotal.ToString();
+        itsNumberClearText.text = theNumberClear.ToString();
 
-        if (0 < itsNumberClear)
+        if (0 < theNumberClear)
         {
             // Exact equality shows 100% so that values like 99.96 do not display as "100.0%" by
             // rounding.
-            if (itsNumberClear == itsNumberTotal)
+            if (theNumberClear == theNumberTotal)
             {
                 itsNumberRateText.text = "100%";
             }
             else
             {
                 // For example, 150 cleared of 200 gives "75.0%".
-                itsNumberRateText.text = ((100f * itsNumberClear / itsNumberTotal).ToString("N1")) + "%";
+                itsNumberRateText.text = ((100f * theNumberClear / theNumberTotal).ToString("N1")) + "%";
             }
 
-            if (itsNumberClear == 32000)
+            if (theNumberClear == 32000)
             {
                 itsNumberCoverText.text = "100%";
             }
@@ -163,7 +163,7 @@ public class GameMapManager : DialogManager
             {
                 // Dividing by 320 is the share of all 32000 numbers. For example, 8000 cleared
                 // gives "25.0%".
-                itsNumberCoverText.text = ((itsNumberClear / 320f).ToString("N1")) + "%";
+                itsNumberCoverText.text = ((theNumberClear / 320f).ToString("N1")) + "%";
             }
         }
         else
@@ -172,18 +172,18 @@ public class GameMapManager : DialogManager
             itsNumberCoverText.text = "0%";
         }
 
-        itsGameTotalText.text = itsGameTotal.ToString();
-        itsGameClearText.text = itsGameClear.ToString();
+        itsGameTotalText.text = theGameTotal.ToString();
+        itsGameClearText.text = theGameClear.ToString();
 
-        if (0 < itsGameClear)
+        if (0 < theGameClear)
         {
-            if (itsGameClear == itsGameTotal)
+            if (theGameClear == theGameTotal)
             {
                 itsGameRateText.text = "100%";
             }
             else
             {
-                itsGameRateText.text = ((100f * itsGameClear / itsGameTotal).ToString("N1")) + "%";
+                itsGameRateText.text = ((100f * theGameClear / theGameTotal).ToString("N1")) + "%";
             }
         }
         else
@@ -207,7 +207,7 @@ public class GameMapManager : DialogManager
         Color32[] theMapPixels = new Color32[32000];
 
         // 全マップ用のピクセル
-        Color32[] theDetailPixel = {
+        Color32[] theMapColors = {
             new Color32(0, 0, 0, 255),
             new Color32(170, 153, 0, 255),
             new Color32(255, 255, 0, 255),
@@ -222,20 +222,20 @@ public class GameMapManager : DialogManager
         };
 
         // 数字マークの色
-        Color32 theDetailBlue = new Color32(255, 255, 0, 255);
-        Color32 theDetailYellow = new Color32(0, 0, 204, 255);
+        Color32 theDetailYellow = new Color32(255, 255, 0, 255);
+        Color32 theDetailBlue = new Color32(0, 0, 204, 255);
         Color32 theDetailBlack = new Color32(0, 0, 0, 255);
 
         // 数字のマークを作る
-        for (int itsCountV = 0; itsCountV < 5; itsCountV ++)
+        for (int theCountV = 0; theCountV < 5; theCountV ++)
         {
-            for (int itsCountH = 0; itsCountH < 5; itsCountH ++)
+            for (int theCountH = 0; theCountH < 5; theCountH ++)
             {
-                int theIndex = itsCountV * 5 + itsCountH;
+                int theIndex = theCountV * 5 + theCountH;
                 
                 // The outer ring of each 5x5 mark is black. Adjacent marks overlap on it, giving
                 // shared one-pixel borders.
-                if ((itsCountH == 0) || (itsCountH == 4) || ((itsCountV == 0) || (itsCountV == 4)))
+                if ((theCountH == 0) || (theCountH == 4) || ((theCountV == 0) || (theCountV == 4)))
                 {
                     theDetailPixels[0][theIndex] = theDetailBlack;
                     theDetailPixels[1][theIndex] = theDetailBlack;
@@ -243,36 +243,36 @@ public class GameMapManager : DialogManager
                 }
                 else
                 {
-                    theDetailPixels[0][theIndex] = theDetailYellow;
-                    theDetailPixels[2][theIndex] = theDetailBlue;
+                    theDetailPixels[0][theIndex] = theDetailBlue;
+                    theDetailPixels[2][theIndex] = theDetailYellow;
 
                     // Mark 1 fills its interior with an alternating pattern of the two colours.
                     if ((theIndex % 2) == 0)
                     {
-                        theDetailPixels[1][theIndex] = theDetailBlue;
+                        theDetailPixels[1][theIndex] = theDetailYellow;
                     }
                     else
                     {
-                        theDetailPixels[1][theIndex] = theDetailYellow;
+                        theDetailPixels[1][theIndex] = theDetailBlue;
                     }
                 }
             }
         }
 
-        for (int itsCountV = 0; itsCountV < 320; itsCountV ++)
+        for (int theCountV = 0; theCountV < 320; theCountV ++)
         {
             // Texture rows start at the bottom, so rows are flipped to put table row 0 at the top.
-            int theSourceV = 319 - itsCountV;
+            int theTargetV = 319 - theCountV;
 
-            for (int itsCountH = 0; itsCountH < 100; itsCountH ++)
+            for (int theCountH = 0; theCountH < 100; theCountH ++)
             {
-                int theSource = itsCountV * 100 + itsCountH;
-                int theTarget = theSourceV * 100 + itsCountH;
+                int theSource = theCountV * 100 + theCountH;
+                int theTarget = theTargetV * 100 + theCountH;
                 // Map values index three-entry colour tables, so each must be 0, 1 or 2.
                 int theColor = theMapTable[theSource];
 
-                theMapPixels[theTarget] = theDetailPixel[theColor];
-                theDetailTexture.SetPixels32(itsCountH * 4, theSourceV * 4, 5, 5, theDetailPixels[theColor]);
+                theMapPixels[theTarget] = theMapColors[theColor];
+                theDetailTexture.SetPixels32(theCountH * 4, theTargetV * 4, 5, 5, theDetailPixels[theColor]);
             }
         }
 
