@@ -12,11 +12,11 @@ public class AlphaTextureUtil
         Texture2D theCloneTexture = new Texture2D(theAlphaTexture.width, theAlphaTexture.height, TextureFormat.RGBA32, false);
         Color32[] theResultPixels = theAlphaTexture.GetPixels32();
         int theLength = theResultPixels.Length;
-        Color32 theSetuper = new Color32(255, 255, 255, 255);
+        Color32 thePixel = new Color32(255, 255, 255, 255);
         for (int i = 0; i < theLength; i++)
         {
-            theSetuper.a = (byte)(255 - theResultPixels[i].r);
-            theResultPixels[i] = theSetuper;
+            thePixel.a = (byte)(255 - theResultPixels[i].r);
+            theResultPixels[i] = thePixel;
         }
         theCloneTexture.SetPixels32(theResultPixels);
         theCloneTexture.Apply();

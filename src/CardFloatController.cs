@@ -85,8 +85,8 @@ public class CardFloatController : MonoBehaviour {
       return itsCardCount;
    }
 
-   private IEnumerator MoveCardSequence ((CardHolderController, CardHolderController) theTargetHolder) {
-      var (_, theDestHolder) = theTargetHolder;
+   private IEnumerator MoveCardSequence ((CardHolderController, CardHolderController) theHolders) {
+      var (_, theDestHolder) = theHolders;
       // Waits one frame before touching positions.
       yield return null;
       int i, j;
@@ -112,18 +112,18 @@ public class CardFloatController : MonoBehaviour {
          // Shadow is centred on the spread and stretched by its height so it covers every floating
          // card.
          itsShadowTransform.localPosition = new Vector3 (0.0f, theSpreadSize * (-0.5f), 0.0f);
-         itsShadowRenderer.size = new Vector2 (0.75f, 0.97f + theSpreadSize);
+         itsShadowRenderer.size = new Vector2 (itsShadowSize.x, itsShadowSize.y + theSpreadSize);
          // Shadow gets stronger on dark backdrops: alpha runs from 0.5 on black to 0.1 on white.
          itsShadowColor.a = 0.5f - itsBackRenderer.color.grayscale * 0.4f;
          itsShadowRenderer.color = itsShadowColor;
          itsShadowRenderer.enabled = true;
          float theStartTime = Time.time;
          float theEndTime = theStartTime + theMoveTime;
-         float theElapsedTime;
+         float theCurrentTime;
          while (true) {
-            theElapsedTime = Time.time;
-            if (theElapsedTime < theEndTime) {
-               float theRate = (theElapsedTime - theStartTime) / theMoveTime;
+            theCurrentTime = Time.time;
+            if (theCurrentTime < theEndTime) {
+               float theRate = (theCurrentTime - theStartTime) / theMoveTime;
                itsTransform.position = Vector3.Lerp (theStartPosition, theDestPosition, theRate);
             }
             else {

@@ -38,7 +38,7 @@ public class CardSetManager : MonoBehaviour
         // Lays cards out in a 4 by 13 grid at 0.6 spacing with one row per suit; this becomes each
         // card's home position in Setup.
         go1.transform.position = new Vector3(j * 0.6f - 3.595f, 7.495f - i, 0f);
-        go1.name = String.Format("{0}{1}_{2}", "GameCard_", i.ToString("D1"), j.ToString("D2"));
+        go1.name = String.Format("GameCard_{0}_{1}", i.ToString("D1"), j.ToString("D2"));
         GameCardController gc1 = go1.GetComponent<GameCardController>();
         sf1 = itsSpriteProvider.GetCardFace(i, j);
         gc1.Setup(i, j, sf1, sb1);
@@ -66,9 +66,9 @@ public class CardSetManager : MonoBehaviour
   }
 
   // シャッフル処理
-  public void ShuffleCard(int theType)
+  public void ShuffleCard(int theNumber)
   {
-    switch (theType) {
+    switch (theNumber) {
       case -1:
         ShuffleLinear();
         break;
@@ -78,7 +78,7 @@ public class CardSetManager : MonoBehaviour
       default:
         // Any value other than -1 or 0 is taken as a deal number, so the same number always gives
         // the same order.
-        ShuffleSpec(theType);
+        ShuffleSpec(theNumber);
         break;
     }
     itsShufflePoint = 0;
@@ -107,9 +107,9 @@ public class CardSetManager : MonoBehaviour
   ///<remarks>
   ///<para>番号から同じ配置を再現する</para>
   ///</remarks>
-  private void ShuffleSpec(int theType)
+  private void ShuffleSpec(int theNumber)
   {
-    int rn = theType;
+    int rn = theNumber;
     for (int j = 0; j < 52; j++) { itsShuffleMap[j] = false; } //準備
     for (int ct = 0; ct < 52; ct++) {
       do { //なるべく分布を疎らにする

@@ -69,8 +69,7 @@ public class CardSpreadController : CardGroupController {
                      itsSpreadTable [i] = itsTargetTable [i];
                   }
                }
-               Vector3 theOffsetVector = new Vector3 (0, -itsSpreadTable[i], -0.01f * (i + 1));
-               itsCards[i].transform.localPosition = theOffsetVector;
+               itsCards[i].transform.localPosition = new Vector3 (0, -itsSpreadTable[i], -0.01f * (i + 1));
                // Animation continues next frame while any card is still moving.
                itsAnimationFlag = true;
             }
@@ -122,8 +121,7 @@ public class CardSpreadController : CardGroupController {
          for (int i = 1; i < itsCardCount; i++) {
             itsTargetTable[i] = itsDefaultTable[i];
             itsSpreadTable[i] = itsTargetTable[i];
-            Vector3 theOffsetVector = new Vector3 (0.0f, -itsSpreadTable[i], -0.01f * (i + 1));
-            itsCards[i].transform.localPosition = theOffsetVector;
+            itsCards[i].transform.localPosition = new Vector3 (0.0f, -itsSpreadTable[i], -0.01f * (i + 1));
          }
          itsLastMousePosition = -1;
          itsAnimationFlag = true;

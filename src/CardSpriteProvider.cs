@@ -19,7 +19,7 @@ public class CardSpriteProvider : MonoBehaviour
     private Sprite itsBack;             // カード裏面
     private Sprite itsHolderN;          // ホルダー
     private Sprite itsHolderR;          // ホルダー赤枠
-    private Sprite itsHilight;          // ハイライト
+    private Sprite itsHighlight;          // ハイライト
     private Sprite itsShadow;           // 影
     private Sprite[] itsMarkN;          // 数値マーク
     private Sprite[] itsMarkR;          // 数値マーク赤枠
@@ -60,7 +60,7 @@ public class CardSpriteProvider : MonoBehaviour
     private void MakeSprites(Texture2D theBaseTexture)
     {
         Rect rct;
-        int ix, iy, x, y;
+        int iy, x, y;
         Vector2 ofst = new Vector2(0.5f, 0.5f);
         Vector4 bdoff = new Vector4(20f, 20f, 20f, 20f);
 
@@ -91,7 +91,7 @@ public class CardSpriteProvider : MonoBehaviour
         rct = new Rect(1794f, 524, 118f, 162f);      // ハイライト
         // The 20-pixel borders on every side make the highlight and shadow nine-slice sprites, so
         // they can be stretched without distorting their edges.
-        itsHilight = Sprite.Create(theBaseTexture, rct, ofst, 200f, 0, SpriteMeshType.FullRect, bdoff);
+        itsHighlight = Sprite.Create(theBaseTexture, rct, ofst, 200f, 0, SpriteMeshType.FullRect, bdoff);
 
         rct = new Rect(1794f, 356f, 118f, 162f);      // 影
         itsShadow = Sprite.Create(theBaseTexture, rct, ofst, 200f, 0, SpriteMeshType.FullRect, bdoff);
@@ -159,7 +159,7 @@ public class CardSpriteProvider : MonoBehaviour
 
     public Sprite GetHighlight()
     {
-        return itsHilight;
+        return itsHighlight;
     }
 
     public Sprite GetShadow()

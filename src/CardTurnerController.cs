@@ -70,8 +70,8 @@ public class CardTurnerController : MonoBehaviour {
       }
    }
 
-   private IEnumerator TurnCardSequence ((CardHolderController, CardHolderController) theTargetHolder) {
-      var (theSourceHolder, theDestHolder) = theTargetHolder;
+   private IEnumerator TurnCardSequence ((CardHolderController, CardHolderController) theHolders) {
+      var (theSourceHolder, theDestHolder) = theHolders;
       // Speed follows the index set on the float controller, so both animations use one setting.
       int theMoveTimeIndex = itsCardFloat.RefMoveTime ();
       yield return null;
@@ -95,9 +95,9 @@ public class CardTurnerController : MonoBehaviour {
          float theStartTime = Time.time;
          float theEndTime = theStartTime + theMoveTime;
          while (true) {
-            float theElapsedTime = Time.time;
-            if (theElapsedTime < theEndTime) {
-               float theRate = (theElapsedTime - theStartTime) / theMoveTime;
+            float theCurrentTime = Time.time;
+            if (theCurrentTime < theEndTime) {
+               float theRate = (theCurrentTime - theStartTime) / theMoveTime;
                itsTransform.position = Vector3.Lerp (theStartPosition, theDestPosition, theRate);
             }
             else {

@@ -22,11 +22,11 @@ public class SelectionBlinker : MonoBehaviour
 
   public void SetRange(float theBorderU, float theBorderD)
   {
-    Vector3 v1 = itsTransform.localPosition;
+    Vector3 thePosition = itsTransform.localPosition;
     // Centres the highlight between the two borders; the height grows from the 0.81 base by
     // theBorderU minus theBorderD.
-    v1.y = -((theBorderU + theBorderD) / 2f);
-    itsTransform.localPosition = v1;
+    thePosition.y = -((theBorderU + theBorderD) / 2f);
+    itsTransform.localPosition = thePosition;
     itsSelectionSize.y = 0.81f + (theBorderU - theBorderD);
     itsRenderer.size = itsSelectionSize;
   }
