@@ -58,7 +58,7 @@ public class ConsoleManager : MonoBehaviour
 
         for (int theIndex = 0; theIndex < 12; theIndex ++)
         {
-            UiSpriteUtil.SetupButtonS(itsButtonSwitcher[theIndex].transform, theButtons, theIndex * 4);
+            UiSpriteUtil.SetupButtonSprites(itsButtonSwitcher[theIndex].transform, theButtons, theIndex * 4);
         }
 
         itsGameRecordTitle.sprite = theText[0];

@@ -5,7 +5,7 @@ public class InfoButtonSetup : MonoBehaviour
     private void Awake()
     {
         // One-shot sprite setup; the component then removes itself.
-        UiSpriteUtil.SetupButtonS(transform, DialogSpriteProvider.GetInfoBtn(), 0);
+        UiSpriteUtil.SetupButtonSprites(transform, DialogSpriteProvider.GetInfoBtn(), 0);
 
         Destroy(this);
     }

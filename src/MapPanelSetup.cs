@@ -5,7 +5,7 @@ public class MapPanelSetup : MonoBehaviour
     private void Awake()
     {
         // One-shot sprite setup; the component then removes itself.
-        UiSpriteUtil.SetupButtonS(transform.Find("CloseButton"), DialogSpriteProvider.GetCloseBtn(), 0);
+        UiSpriteUtil.SetupButtonSprites(transform.Find("CloseButton"), DialogSpriteProvider.GetCloseBtn(), 0);
 
         Destroy(this);
     }

@@ -56,8 +56,8 @@ public class NumberInputManager : MonoBehaviour
             // Sprite indices are 0 for accept, 4 for cancel and 8 for the panel background.
             Sprite[]    myDialogSprite =ConsoleSpriteProvider.GetDialog();
 
-            UiSpriteUtil.SetupButtonS(itsAcceptButton.transform, myDialogSprite, 0);
-            UiSpriteUtil.SetupButtonS(itsCancelButton.transform, myDialogSprite, 4);
+            UiSpriteUtil.SetupButtonSprites(itsAcceptButton.transform, myDialogSprite, 0);
+            UiSpriteUtil.SetupButtonSprites(itsCancelButton.transform, myDialogSprite, 4);
             transform.Find("NumberInputPanel").GetComponent<Image>().sprite
                                               =myDialogSprite[8];
             itsInitFlag =false;

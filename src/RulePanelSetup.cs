@@ -7,7 +7,7 @@ public class RulePanelSetup : MonoBehaviour
     {
         Transform       myTransform         =transform;
 
-        UiSpriteUtil.SetupButtonS(myTransform.Find("CloseButton"), DialogSpriteProvider.GetCloseBtn(), 0);
+        UiSpriteUtil.SetupButtonSprites(myTransform.Find("CloseButton"), DialogSpriteProvider.GetCloseBtn(), 0);
 
         // Reuses index 4 of the tab sheet as the divider line, the same sprite the help panel
         // uses.

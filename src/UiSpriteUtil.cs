@@ -7,7 +7,7 @@ public class UiSpriteUtil
     /// Four sprites from theIndex on: normal for the Image, then highlighted, pressed and disabled
     /// for the Button's sprite swap.
     /// </summary>
-    public static void SetupButtonS(Transform theButton, Sprite[] theSprites, int theIndex)
+    public static void SetupButtonSprites(Transform theButton, Sprite[] theSprites, int theIndex)
     // ボタンのスプライトを4状態まとめて設定
     {
         theButton.GetComponent<Image>().sprite = theSprites[theIndex];
