@@ -14,7 +14,7 @@ public class BannerAction : MonoBehaviour
     [SerializeField]
     private Transform itsByePanel;
 
-    private Image itsFrameImage, itsHeadImage, itsBoidyImage, itsPlusImage, itsAutherImage, itsIconImage;
+    private Image itsFrameImage, itsHeadImage, itsBodyImage, itsPlusImage, itsAutherImage, itsIconImage;
     private Text itsVersionText;
     private Action itsCloseSignal;
 
@@ -48,19 +48,19 @@ public class BannerAction : MonoBehaviour
         Sprite[] theGreetRowSprite = MsgSpriteProvider.GetGreeting();
         Sprite thePlaneSprite = PlaneSpriteProvider.GetPlaneSprite();
 
-        Transform theMySide = transform;
-        Transform theBannerTransform = theMySide.Find("BannerPanel");
-        Transform theWelcomeTransform = theMySide.Find("WelcomePanel");
+        Transform theTransform = transform;
+        Transform theBannerTransform = theTransform.Find("BannerPanel");
+        Transform theWelcomeTransform = theTransform.Find("WelcomePanel");
         itsFrameImage = theBannerTransform.GetComponent<Image>();
         itsHeadImage = theBannerTransform.Find("TitleHeadImage").GetComponent<Image>();
-        itsBoidyImage = theBannerTransform.Find("TitleBodyImage").GetComponent<Image>();
+        itsBodyImage = theBannerTransform.Find("TitleBodyImage").GetComponent<Image>();
         itsPlusImage = theBannerTransform.Find("BannerPlusImage").GetComponent<Image>();
         itsAutherImage = theBannerTransform.Find("BannerAutherImage").GetComponent<Image>();
         itsIconImage = theBannerTransform.Find("BannerIconImage").GetComponent<Image>();
         itsVersionText = theBannerTransform.Find("VersionText").GetComponent<Text>();
         itsFrameImage.sprite = theFrameSprite;
         itsHeadImage.sprite = theTitleHeadSprite;
-        itsBoidyImage.sprite = theTitleBodySprite;
+        itsBodyImage.sprite = theTitleBodySprite;
         itsPlusImage.sprite = thePlusSprite;
         itsAutherImage.sprite = theAutherSprite;
         itsIconImage.sprite = theIconSprite;
@@ -100,7 +100,7 @@ public class BannerAction : MonoBehaviour
             thePartsAlpha = Mathf.Max(thePartsAlpha - 10f * Time.deltaTime, 0f);
             thePartsColor.a = thePartsAlpha;
             itsHeadImage.color = thePartsColor;
-            itsBoidyImage.color = thePartsColor;
+            itsBodyImage.color = thePartsColor;
             itsPlusImage.color = thePartsColor;
             itsAutherImage.color = thePartsColor;
             itsIconImage.color = thePartsColor;

@@ -7,7 +7,7 @@ using System;
 public static class DateTimeUtil
 {
     private static DateTime itsDateTime;
-    private static bool itsDataFlag;
+    private static bool itsDateFlag;
 
     /// <summary>
     /// Fixes a date for testing, but only calls with theHoldFlag true keep it; any call with false
@@ -16,13 +16,13 @@ public static class DateTimeUtil
     public static void TestDate(int theYear, int theMonth, int theDay)
     {
         itsDateTime = new DateTime(theYear, theMonth, theDay);
-        itsDataFlag = true;
+        itsDateFlag = true;
     }
 
     public static void SetNow()
     {
         itsDateTime = DateTime.Now;
-        itsDataFlag = true;
+        itsDateFlag = true;
     }
 
     public static int GetDayOfYear(bool theHoldFlag = false)
@@ -110,10 +110,10 @@ public static class DateTimeUtil
 
     private static void SetDateTime(bool theHoldFlag = false)
     {
-        if (!theHoldFlag || !itsDataFlag)
+        if (!theHoldFlag || !itsDateFlag)
         {
             itsDateTime = System.DateTime.Now;
-            itsDataFlag = true;
+            itsDateFlag = true;
         }
     }
 }

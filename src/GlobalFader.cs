@@ -21,11 +21,11 @@ public class GlobalFader : MonoBehaviour
 
     //-------------------------------------------
 
-    public static void SetStartAction(float theDelay, Action theAction, bool theFlag)
+    public static void SetStartAction(float theDelay, Action theAction, bool theFadeIn)
     {
         itsStartDelay = theDelay;
         itsStartAction = theAction;
-        isFadeIn = theFlag;
+        isFadeIn = theFadeIn;
     }
 
     private void Awake()

@@ -57,17 +57,17 @@ public class MapPointerTracker : MonoBehaviour
 
             // Maps local coordinates to half-units, with x shifted by 200 first. Example: local
             // (3.5, -10) gives x 407, y 20.
-            int     myX10 =Mathf.RoundToInt((myLocalPoint.x + 200)*2);
-            int     myY10 =Mathf.RoundToInt( myLocalPoint.y      *(-2));
+            int     myHalfX =Mathf.RoundToInt((myLocalPoint.x + 200)*2);
+            int     myHalfY =Mathf.RoundToInt( myLocalPoint.y      *(-2));
 
             int     myMapPoint =-1;
             // A value that is a multiple of 8 lies on a grid line and selects nothing, so each
             // cell is 7 half-units with gaps. The grid is 100 columns wide by 320 rows.
-            if (0 <myX10 && myX10 <800 && 0 <myY10 && myY10 <2560 && 0 <myX10 %8 &&0 <myY10 %8)
+            if (0 <myHalfX && myHalfX <800 && 0 <myHalfY && myHalfY <2560 && 0 <myHalfX %8 &&0 <myHalfY %8)
             {
                 // Cell index is row*100 + column. Example: x 407, y 20 gives row 2, column 50,
                 // index 250.
-                myMapPoint =myY10/8*100 +myX10/8;
+                myMapPoint =myHalfY/8*100 +myHalfX/8;
             }
             // The text is rebuilt only when the hovered cell changes, not on every frame.
             if (myMapPoint  !=itsMapPoint)
