@@ -112,11 +112,11 @@ public class GameMasterController : MonoBehaviour
         // undo.
         if (itsMainPhase == enumMainPhase.STANDBY)    // マウスホイール
         {
-            float tmp = Input.mouseScrollDelta.y;
+            float theWheel = Input.mouseScrollDelta.y;
 
-            if (tmp != 0)
+            if (theWheel != 0)
             {
-                if (0 < tmp)        // forward
+                if (0 < theWheel)        // forward
                 {
                     CommandNext();
                 }
@@ -168,9 +168,9 @@ public class GameMasterController : MonoBehaviour
 
     private void GameLoad()
     {
-        GameObject tmp = Instantiate(itsGamePrefabs[itsCurrentGameType]);
-        tmp.transform.parent = transform; 
-        itsGameRule = tmp.GetComponent<GameRule>();
+        GameObject theRuleObject = Instantiate(itsGamePrefabs[itsCurrentGameType]);
+        theRuleObject.transform.parent = transform; 
+        itsGameRule = theRuleObject.GetComponent<GameRule>();
         itsGameRule.Setup(this, itsCardSetManager, itsCardFloat, itsCardTurner, itsAudioPlayer);
         itsGameRule.SetAutoMode(itsAutoMode);
 
@@ -214,7 +214,7 @@ public class GameMasterController : MonoBehaviour
         if (0 < itsCurrentGameNumber)   // 現在のゲーム番号をインクリメント
         {
             // Wraps 32000 back to 1, so the result always stays within 1..32000.
-            itsCurrentGameNumber = (0 < itsCurrentGameNumber) ? ((itsCurrentGameNumber % 32000) + 1) : 1;
+            itsCurrentGameNumber = (itsCurrentGameNumber % 32000) + 1;
 
             if (itsChallengeMode) // チャレンジモード時
             {
@@ -475,8 +475,8 @@ public class GameMasterController : MonoBehaviour
         if (theGoalFlag)
         {
             itsScoreManager.GameClear(itsCardMoveCount,theGoalCount);
-            var (theResult, _, _, _) = itsScoreManager.GetGameScores();
-            itsResult.ShowResult(theResult);
+            var (theNumberClear, _, _, _) = itsScoreManager.GetGameScores();
+            itsResult.ShowResult(theNumberClear);
             itsMoveCountFlag = false;
         }
         else if (theHandFlag)

@@ -148,24 +148,21 @@ public class PrefsManager :  DialogManager
         //Background Color
         if (0 <= itsColorSelectNew && itsColorSelectNew != itsColorSelectOld)
         {
-            if (itsColorSelectNew != itsColorSelectOld)     //Changed
+            // Options 0-6 are presets and option 7 is custom.
+            if (itsColorSelectNew <7)   //Preset
             {
-                // Options 0-6 are presets and option 7 is custom.
-                if (itsColorSelectNew <7)   //Preset
-                {
-                    itsBackColorManager.SetBackColor(itsColorSelectNew);
-                }
-                else        //Custom
-                {
-                    // A channel the user never moved keeps its old value.
-                    int     myValueR
-                            =itsColorValueNewR <0 ?itsColorValueOldR :itsColorValueNewR;
-                    int     myValueG
-                            =itsColorValueNewG <0 ?itsColorValueOldG :itsColorValueNewG;
-                    int     myValueB
-                            =itsColorValueNewB <0 ?itsColorValueOldB :itsColorValueNewB;
-                    itsBackColorManager.SetBackColor(myValueR, myValueG, myValueB);
-                }
+                itsBackColorManager.SetBackColor(itsColorSelectNew);
+            }
+            else        //Custom
+            {
+                // A channel the user never moved keeps its old value.
+                int     myValueR
+                        =itsColorValueNewR <0 ?itsColorValueOldR :itsColorValueNewR;
+                int     myValueG
+                        =itsColorValueNewG <0 ?itsColorValueOldG :itsColorValueNewG;
+                int     myValueB
+                        =itsColorValueNewB <0 ?itsColorValueOldB :itsColorValueNewB;
+                itsBackColorManager.SetBackColor(myValueR, myValueG, myValueB);
             }
         }
         else if (itsColorSelectOld ==7) //Custom: No Option Change
